@@ -1,0 +1,64 @@
+namespace System.Windows.Forms
+{
+    using Xamarin.Forms;
+
+    /// <summary>
+    /// Holds strip items in InnerList; the owner and initial items passed to the constructor are
+    /// not stored.
+    /// </summary>
+    public class ToolStripItemCollection : ArrangedElementCollection
+    {
+        public ToolStripItemCollection(ToolStrip owner, ToolStripItem[] value)
+        {
+        }
+
+        public virtual ToolStripItem this[int index] {
+            // Both indexers always return null, so look items up some other way.
+            get => null;
+        }
+
+        public virtual ToolStripItem this[string key] {
+            get => null;
+        }
+
+        public override bool IsReadOnly { get; }
+
+        public ToolStripItem Add(string text, ImageSource image, EventHandler onClick)
+        {
+            // Adds nothing and returns null; the image, text and handler are dropped.
+            return null;
+        }
+
+        public int Add(ToolStripItem value)
+        {
+            return InnerList.Add(value);
+        }
+
+        public ToolStripItem Add(ImageSource image)
+        {
+            // The image is not assigned to the new item.
+            var value = new ToolStripItem();
+            InnerList.Add(value);
+            return value;
+        }
+
+        public virtual void Clear()
+        {
+            InnerList.Clear();
+        }
+    }
+
+
+    /// <summary>
+    /// Wraps an ordinary control so it can sit in a strip.
+    /// </summary>
+    public class ToolStripControlHost : ToolStripItem
+    {
+        public ToolStripControlHost(Control c)
+        {
+            this.Control = c;
+        }
+
+        public Control Control { get; private set; }
+    }
+}
