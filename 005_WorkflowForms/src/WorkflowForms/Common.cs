@@ -413,14 +413,14 @@ namespace WorkflowForms
         }
         #endregion
 
-        public static async Task StreamCopyTo(System.IO.Stream sourceStream,System.IO.Stream targetStream, int bufferLength)
+        public static async Task StreamCopyTo(this System.IO.Stream sourceStream,System.IO.Stream targetStream, int bufferLength)
         {
             await sourceStream.CopyToAsync(targetStream, bufferLength)
                 .ConfigureAwait(false);
         }
 
         public static void AddValueToDictionary<TKey, TValue>(
-            Dictionary<TKey, TValue> dictionary, TKey key, TValue value,
+            this Dictionary<TKey, TValue> dictionary, TKey key, TValue value,
             string keyExistsException, params string[] exceptionParams)
         {
             if (dictionary.ContainsKey(key))
