@@ -2,7 +2,6 @@ namespace WorkflowForms
 {
     using FormObjects;
     using FormObjects.Animation.Aliases;
-    using FormObjects.Printing.Aliases;
     using FormObjects.Tools;
     using FormObjects.Transparent;
     using Rg.Plugins.Popup.Pages;
@@ -31,8 +30,7 @@ namespace WorkflowForms
     using WorkflowForms.Mobile;
     using WorkflowForms.Initializers;
     using WorkflowForms.WorkflowServer;
-    using FormObjects.Printing;
-    using Common;
+    using global::Common;
     using Xamarin.Forms;
     using FormObjects.WorkflowEngineClientFiles.RequestFiles;
     using WorkflowForms.DataLoader;
@@ -898,8 +896,8 @@ namespace WorkflowForms
             if (this.statusBar != null)
             {
                 this.statusBar.IssueListButton.Text = WorkflowServerClient.IssueCount > 0 ? Convert.ToString(WorkflowServerClient.IssueCount) : string.Empty;
-                this.statusBar.IssueListButton.Button.Visible = this.IssueListVisible && WorkflowServerClient.Enabled;
-                this.statusBar.IssueAddButton.Button.Visible = this.IssueAddVisible;
+                this.statusBar.IssueListButton.Visible = this.IssueListVisible && WorkflowServerClient.Enabled;
+                this.statusBar.IssueAddButton.Visible = this.IssueAddVisible;
 
             }
             OnPropertyChange(WorkflowForm.HELP_DESK_ISSUE_COUNT_PROPERTY);

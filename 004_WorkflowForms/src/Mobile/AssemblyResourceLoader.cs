@@ -1,10 +1,8 @@
 using Portation;
-using Plugin.FirebasePushNotification;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using DataConnections.DataConnection;
 using WorkflowForms.WorkflowServer;
 using System.Reflection;
 using System.Text.RegularExpressions;

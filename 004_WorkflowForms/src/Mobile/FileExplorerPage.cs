@@ -48,7 +48,7 @@ namespace WorkflowForms.Mobile
 
         public FileExplorerPage(string path = null)
         {
-            SetAppThemeColor(BackgroundColorProperty, Color.White, Color.Black);
+            this.SetAppThemeColor(BackgroundColorProperty, Color.White, Color.Black);
             // A missing or nonexistent start path falls back to the app data folder, so the page
             // always opens somewhere listable.
             if (string.IsNullOrEmpty(path) || !Directory.Exists(path))
@@ -65,7 +65,7 @@ namespace WorkflowForms.Mobile
                 new Button()
                 {
                     HorizontalOptions = LayoutOptions.Start,
-                    ImageSource = Resources.BackIcon
+                    ImageSource = Mobile.Resources.BackIcon
                 };
             upButton.Clicked += UpButtonClicked;
             pathLabel = new Label() { Text = string.Empty, FontFamily = "Tahoma", FontSize = 12 };

@@ -9,7 +9,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Rg.Plugins.Popup.Extensions;
 
 namespace WorkflowForms.Mobile
 {

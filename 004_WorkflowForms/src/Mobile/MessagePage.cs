@@ -23,7 +23,7 @@ namespace WorkflowForms.Mobile
         public MessagePage(string title, string message, bool hasNavigationBar)
         {
             Title = title;
-            SetAppThemeColor(BackgroundColorProperty, Color.White, Color.Black);
+            this.SetAppThemeColor(BackgroundColorProperty, Color.White, Color.Black);
             StackLayout stackLayout =
                 new StackLayout()
                 {
@@ -67,7 +67,7 @@ namespace WorkflowForms.Mobile
                         },
                         helpDeskEnabled ? ToolbarItemOrder.Secondary : ToolbarItemOrder.Primary)
                     {
-                        IconImageSource = Resources.SettingsIcon
+                        IconImageSource = Mobile.Resources.SettingsIcon
                     }
                 );
             }

@@ -76,8 +76,8 @@ namespace WorkflowForms.Mobile
                         mobileAppPicker,
                     }
             };
-            ToolbarItems.Add(new ToolbarItem(StringManager.GetSysString("save"), null, async () => { await Save(); }, 0, 0) { IconImageSource = Resources.SaveIcon });
-            ToolbarItems.Add(new ToolbarItem(StringManager.GetSysString("explorer"), null, async () => { await FileExplorerPage.Show(); }, 0, 0) { IconImageSource = Resources.FolderIcon });
+            ToolbarItems.Add(new ToolbarItem(StringManager.GetSysString("save"), null, async () => { await Save(); }, 0, 0) { IconImageSource = Mobile.Resources.SaveIcon });
+            ToolbarItems.Add(new ToolbarItem(StringManager.GetSysString("explorer"), null, async () => { await FileExplorerPage.Show(); }, 0, 0) { IconImageSource = Mobile.Resources.FolderIcon });
 
             this.Content = new ScrollView { Content = stack };
         }

@@ -223,7 +223,7 @@ namespace WorkflowForms.Mobile
 		}
 
 		/// <summary>
-		/// The index refers to the order of Values, which matches the order of Keys shown in the
+		/// The index refers to the order of Keys, which matches the order of Values shown in the
 		/// picker, so both lists are taken from the same dictionary. An index that is out of range
 		/// throws.
 		/// </summary>
@@ -231,7 +231,7 @@ namespace WorkflowForms.Mobile
 		{
 			if (this.mobileAppsDictionary.Count > 0)
 			{
-				(Application.Current as WorkflowFormsApp).SetAppParameter("MobileAppName", this.mobileAppsDictionary.Values.ToList()[index]);
+				(Application.Current as WorkflowFormsApp).SetAppParameter("MobileAppName", this.mobileAppsDictionary.Keys.ToList()[index]);
 				(Application.Current as WorkflowFormsApp).SaveAppParameters();
 			}
 		}
@@ -320,7 +320,7 @@ namespace WorkflowForms.Mobile
 			{
 				this.infoLabel.Text = StringManager.GetSysString("pick_mobile_app");
 
-				this.appListPicker.ItemsSource = this.mobileAppsDictionary.Keys.ToList();
+				this.appListPicker.ItemsSource = this.mobileAppsDictionary.Values.ToList();
 				this.appListPicker.Title = StringManager.GetSysString("pick_mobile_app");
 
 				this.ipAddressEntry.IsReadOnly = true;

@@ -107,13 +107,13 @@ namespace System.Windows.Forms
             {
                 // A hidden label bound to Id gives the tap handler this card's id through
                 // idLabel.Text, since the handler never sees the bound item itself.
-                var idLabel = new Label
+                var idLabel = new Xamarin.Forms.Label
                 {
                     IsVisible = false
                 };
-                idLabel.SetBinding(Label.TextProperty, "Id");
+                idLabel.SetBinding(Xamarin.Forms.Label.TextProperty, "Id");
 
-                var timeLabel = new Label
+                var timeLabel = new Xamarin.Forms.Label
                 {
                     VerticalTextAlignment = TextAlignment.End,
                     TextColor = ItemTimeColor,
@@ -122,7 +122,7 @@ namespace System.Windows.Forms
                 };
                 // VisibleDate is a DateTime bound with no StringFormat, so the label shows the
                 // default conversion of the whole date and time to text.
-                timeLabel.SetBinding(Label.TextProperty, "VisibleDate");
+                timeLabel.SetBinding(Xamarin.Forms.Label.TextProperty, "VisibleDate");
 
                 var checkMarkImg = new Image
                 {
@@ -139,28 +139,28 @@ namespace System.Windows.Forms
                     }
                 };
 
-                var titleLabel = new Label
+                var titleLabel = new Xamarin.Forms.Label
                 {
                     FontSize = 13,
                     FontAttributes = FontAttributes.Bold
                 };
-                titleLabel.SetBinding(Label.TextProperty, "Title");
+                titleLabel.SetBinding(Xamarin.Forms.Label.TextProperty, "Title");
 
-                var authorTtileLabel = new Label
+                var authorTtileLabel = new Xamarin.Forms.Label
                 {
                     FontSize = 13
                 };
-                authorTtileLabel.SetBinding(Label.TextProperty, "AuthorTitle");
+                authorTtileLabel.SetBinding(Xamarin.Forms.Label.TextProperty, "AuthorTitle");
                 // HasAuthorTitle must be a bindable member of DataItem; if it is absent the label
                 // keeps its default visibility and stays shown.
-                authorTtileLabel.SetBinding(Label.IsVisibleProperty, "HasAuthorTitle");
+                authorTtileLabel.SetBinding(Xamarin.Forms.Label.IsVisibleProperty, "HasAuthorTitle");
 
-                var descriptionLabel = new Label
+                var descriptionLabel = new Xamarin.Forms.Label
                 {
                     FontSize = 13,
                     FontAttributes = FontAttributes.Italic,
                 };
-                descriptionLabel.SetBinding(Label.TextProperty, "Description");
+                descriptionLabel.SetBinding(Xamarin.Forms.Label.TextProperty, "Description");
 
                 // Only the card layout caps the description at three lines; the chat layout shows
                 // the full text.

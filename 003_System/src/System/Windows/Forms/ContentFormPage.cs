@@ -40,7 +40,7 @@ namespace System.Windows.Forms
         public bool HasSystemPadding { get; set; }
         public bool HasKeyboardOffset { get; set; }
 
-        public async Task PushAsync (NavigationPage page)
+        public async Task PushAsync (Xamarin.Forms.NavigationPage page)
         {
             await page.PushAsync(this);
         }

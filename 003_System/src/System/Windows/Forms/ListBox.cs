@@ -68,7 +68,7 @@ namespace System.Windows.Forms
         }
 
         public virtual SelectionMode SelectionMode {
-            get => listView.SelectionMode;
+            get => listView.SelectionMode == ListViewSelectionMode.None ? SelectionMode.None : SelectionMode.Single;
             set => listView.SelectionMode = (ListViewSelectionMode)SelectionModeConvert(value);
         }
         /// <summary>

@@ -1,5 +1,3 @@
-using Portation.Support;
-
 using Xamarin.Forms;
 
 namespace System.Windows.Forms

@@ -1,0 +1,11 @@
+namespace Portation
+{
+	/// <summary>
+	/// Which camera the camera view uses.
+	/// </summary>
+	public enum CameraOptions
+	{
+		Rear,
+		Front
+	}
+}

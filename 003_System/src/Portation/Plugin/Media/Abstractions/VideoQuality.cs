@@ -1,0 +1,9 @@
+namespace Portation.Plugin.Media.Abstractions
+{
+    public enum VideoQuality
+    {
+        Low,
+        Medium,
+        High
+    }
+}

@@ -1,0 +1,12 @@
+namespace System.Windows.Forms
+{
+    /// <summary>
+    /// State of a check box item.
+    /// </summary>
+    public enum CheckState
+    {
+        Unchecked,
+        Checked,
+        Indeterminate
+    }
+}

@@ -1,0 +1,12 @@
+namespace System.Windows.Forms
+{
+    /// <summary>
+    /// How the tabs of a tab control look.
+    /// </summary>
+    public enum TabAppearance
+    {
+        Normal,
+        Buttons,
+        FlatButtons
+    }
+}

@@ -1,0 +1,4 @@
+namespace WorkflowForms
+{
+    public delegate void LoginChangedHandler();
+}

@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using FormObjects.WorkflowEngineClientFiles;
+using FormObjects.WorkflowEngineClientFiles.RequestFiles;
+using WorkflowForms;
+using Xunit;
+
+namespace WorkflowFormsTests
+{
+    /// <summary>
+    /// The workflow engine stand-in (stubs/WorkflowEngine) on a free loopback port, serving a temporary folder.
+    /// </summary>
+    public sealed class EngineServer : IDisposable
+    {
+        public string Folder { get; } = Directory.CreateTempSubdirectory("engine").FullName;
+        public string Url { get; }
+        private readonly Process process;
+
+        public EngineServer()
+        {
+            CommonTests.Locale.Init();
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Url = $"http://127.0.0.1:{port}/";
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
+            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "WorkflowEngine.dll"));
+            start.ArgumentList.Add(port.ToString());
+            start.ArgumentList.Add(Folder);
+            process = Process.Start(start);
+            process.StandardOutput.ReadLine(); // printed once it listens
+        }
+
+        /// <summary>
+        /// Opens EngineConnection the way Initialize does after the licence check.
+        /// </summary>
+        public Task Connect(string userName) => EngineConnection.Open(new WorkflowEngineHttpClient(Url), userName, "");
+
+        public static void Write(string folder, string path, string text)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(folder, path)));
+            File.WriteAllText(Path.Combine(folder, path), text);
+        }
+
+        public void Dispose()
+        {
+            process.Kill();
+            process.WaitForExit();
+            Directory.Delete(Folder, true);
+        }
+    }
+
+    [CollectionDefinition("Engine")]
+    public class EngineCollection : ICollectionFixture<EngineServer> { }
+
+    [Collection("Engine")]
+    public class EngineClientTests
+    {
+        private readonly EngineServer server;
+
+        public EngineClientTests(EngineServer server) => this.server = server;
+
+        [Fact]
+        public async Task RefusedLicenceThrowsLicenseException()
+        {
+            var e = await Assert.ThrowsAsync<LicenseException>(() => EngineConnection.Initialize(server.Url, "", ""));
+            Assert.False(e.LicenseCheck.Licensed);
+        }
+
+        [Fact]
+        public async Task UserFormInfoDataSavesOnlyChangedForms()
+        {
+            await server.Connect("settings-user");
+            await EngineConnection.Client.SetTableUserFormInfo(new UserFormInfo { Name = "B", TablesInfo = new List<UserTableInfo> { new UserTableInfo { Name = "t", SortInfo = "old" } } });
+            var data = UserFormInfoData.Instance;
+            await data.LoadUserFormData();
+
+            data.GetUserFormInfo("B").TablesInfo[0].SortInfo = "not marked";
+            data.UpdateUserFormData("A", "t", null, null, "changed");
+            data.SaveUserFormData("B");
+            data.SaveUserFormData("A");
+
+            List<UserFormInfo> forms;
+            var waited = Stopwatch.StartNew();
+            do
+                forms = (await EngineConnection.Client.GetTableUserFormInfo()).Forms;
+            while (forms.Count < 2 && waited.Elapsed.TotalSeconds < 10);
+            Assert.Equal("changed", forms.Single(f => f.Name == "A").TablesInfo[0].SortInfo);
+            Assert.Equal("old", forms.Single(f => f.Name == "B").TablesInfo[0].SortInfo);
+        }
+    }
+}
