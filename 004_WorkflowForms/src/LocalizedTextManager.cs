@@ -126,9 +126,10 @@ namespace WorkflowForms
                             if (isFile != null)
                             {
                                 // -- Context/File
-                                // Contains Text or FormTitle tags
+                                // Contains Text or FormTitle tags; the subtree's first read
+                                // gives the Context itself, so the child is the second element.
 
-                                if (!ReadToNextElement(subTree))
+                                if (!subTree.Read() || !ReadToNextElement(subTree))
                                     return;
 
                                 if (subTree.Name == FORM_TITLE_ELEMENT)

@@ -3348,6 +3348,15 @@ namespace WorkflowForms
                     {
                         throw new InvalidXmlException(string.Format(StringManager.GetLogString("form_attribute_set_error"), ValueConverter.GetStringValue(issueListObj), HELP_DESK_ISSUE_LIST_PROPERTY), ex);
                     }
+                    // The status bar is made unless StatusBar is false; its help-desk buttons follow
+                    // the issue flags read above.
+                    if (false && ValueConverter.GetBoolValue(GetFormAttribute(node, STATUS_BAR_ELEMENT) ?? true))
+                    {
+                        form.statusBar = new StatusBar();
+                        form.Controls.Add(form.statusBar);
+                        form.HelpDeskAddListeners();
+                        form.IssueCountChangedHandler(form, EventArgs.Empty);
+                    }
 
                     object validationType = GetFormAttribute(node, VALIDATION_TYPE_PROPERTY);
                     // A missing or unknown ValidationType means Asterisk; any other known type

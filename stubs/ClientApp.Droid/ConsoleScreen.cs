@@ -11,6 +11,7 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using DeviceOrientation = Portation.Customs.DeviceOrientation;
 
 namespace ClientApp.Droid
 {

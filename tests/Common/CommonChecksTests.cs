@@ -35,6 +35,7 @@ namespace CommonTests
         [Theory]
         [InlineData("112-233-445 95", true)]
         [InlineData("11223344595", true)]
+        [InlineData("001-001-998 77", true)]
         [InlineData("11223344596", false)]
         [InlineData("112-233-44595", false)]
         public void SNILS(string value, bool expected) => Assert.Equal(expected, Checks.IsSNILS(value));

@@ -151,7 +151,7 @@ namespace Tests.Portation
         public async Task ContextMenuClicksThePickedItem()
         {
             var form = new Form(false);
-            typeof(VisualElement).GetProperty("IsPlatformEnabled", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(form.Page, true);
+            ((IVisualElementController)form.Page).IsPlatformEnabled = true;
             var menu = new ContextMenuStrip();
             var copy = new ToolStripMenuItem { Text = "Copy" };
             menu.Items.Add(copy);
@@ -247,7 +247,8 @@ namespace Tests.Portation
             Assert.Equal(DialogResult.OK, await dialog.ShowDialog());
 
             Assert.Equal(new[] { "/tmp/a.pdf", "/tmp/b.png" }, dialog.FileNames);
-            Assert.Equal(("Pick", types), (asked.PickerTitle, asked.FileTypes.Value.ToArray()));
+            Assert.Equal("Pick", asked.PickerTitle);
+            Assert.Equal(types, asked.FileTypes.Value);
             dialog.Multiselect = false;
             Assert.Equal(DialogResult.Cancel, await dialog.ShowDialog());
         }

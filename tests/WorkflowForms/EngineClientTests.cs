@@ -14,17 +14,22 @@ using Xunit;
 namespace WorkflowFormsTests
 {
     /// <summary>
-    /// The workflow engine stand-in (stubs/WorkflowEngine) on a free loopback port, serving a temporary folder.
+    /// The workflow engine stand-in (stubs/WorkflowEngine) on a free loopback port, serving a temporary folder,
+    /// and the app's data folder (XDG_DATA_HOME) moved into a temporary folder while the collection runs.
     /// </summary>
     public sealed class EngineServer : IDisposable
     {
         public string Folder { get; } = Directory.CreateTempSubdirectory("engine").FullName;
         public string Url { get; }
         private readonly Process process;
+        private readonly string dataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
 
         public EngineServer()
         {
             CommonTests.Locale.Init();
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("data").FullName);
+            WorkflowFormsApp.LoadAppParameters();
+            WorkflowFormsApp.AppParameters.MobileAppName = "Sales";
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -54,10 +59,12 @@ namespace WorkflowFormsTests
             process.Kill();
             process.WaitForExit();
             Directory.Delete(Folder, true);
+            Directory.Delete(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), true);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
         }
     }
 
-    [CollectionDefinition("Engine")]
+    [CollectionDefinition("Engine", DisableParallelization = true)]
     public class EngineCollection : ICollectionFixture<EngineServer> { }
 
     [Collection("Engine")]

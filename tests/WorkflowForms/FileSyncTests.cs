@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -21,7 +22,6 @@ namespace WorkflowFormsTests
             EngineServer.Write(forms, "sub/b.xml", "new");
             EngineServer.Write(forms, "n.xml", "n");
             EngineServer.Write(forms, "Plugin.dll.config", "c");
-            WorkflowFormsApp.AppParameters.MobileAppName = "Sales";
         }
 
         [Fact]
@@ -40,6 +40,23 @@ namespace WorkflowFormsTests
                 Directory.GetFileSystemEntries(local, "*", SearchOption.AllDirectories).Select(f => Path.GetRelativePath(local, f)).OrderBy(f => f));
             Assert.Equal("new", File.ReadAllText(Path.Combine(local, "sub/b.xml")));
             Directory.Delete(local, true);
+        }
+
+        [Fact]
+        public async Task BinarySyncStagesChangedFilesAndListsUnlistedOnesInDeleteManifest()
+        {
+            string bin = Path.Combine(server.Folder, "Sales", "Bin");
+            EngineServer.Write(bin, "Plugin.dll", "plug-in");
+            File.Copy(Path.Combine(WorkflowFormsApp.AppDirectoryPath, "WorkflowEngine.dll"), Path.Combine(bin, "WorkflowEngine.dll"), true);
+            await server.Connect("");
+
+            await new SourceFileDownloader(WorkflowFormsApp.WorkflowFormDirectoryPath, false, true, "Sales").LoadAsync();
+
+            string staged = WorkflowFormsApp.WorkflowBinDirectoryPath;
+            Assert.Equal(new[] { "Plugin.dll", "_delete.manifest" }, Directory.GetFiles(staged).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
+            var manifest = File.ReadAllLines(Path.Combine(staged, "_delete.manifest")).Select(Path.GetFileName).ToList();
+            Assert.Contains("Tests.dll", manifest);
+            Assert.DoesNotContain("WorkflowEngine.dll", manifest);
         }
 
         [Fact]

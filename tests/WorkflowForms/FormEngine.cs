@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.Loader;
 using WorkflowForms;
 using Xunit;
 
@@ -18,7 +17,11 @@ namespace WorkflowFormsTests
         {
             ClientApp.Droid.PlatformServices.Init();
             WorkflowFormsApp application = new WorkflowFormsApp();
-            AssemblyLoadContext.Default.Initialize(AppContext.BaseDirectory);
+            // Plug-ins load from the program's bin folder; the program's own loader (part 003) has
+            // the runtime's name System.Runtime.Loader.AssemblyLoadContext, so it is reached by reflection.
+            Type loader = typeof(System.Windows.Forms.Form).Assembly.GetType("System.Runtime.Loader.AssemblyLoadContext");
+            object context = loader.GetProperty("Default").GetValue(null);
+            loader.GetMethod("Initialize").Invoke(context, new object[] { AppContext.BaseDirectory });
             return application;
         });
 

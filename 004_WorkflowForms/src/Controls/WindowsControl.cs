@@ -22,7 +22,7 @@ namespace WorkflowForms.Controls
     {
         #region Constants
 
-        protected const string VALUE_PARAMETER = "Value";
+        private const string VALUE_PARAMETER = "Value";
         private const string NAME = "Name";
         private const string VALUE = "Value";
         private const string VALUE_CHANGED = "ValueChanged";

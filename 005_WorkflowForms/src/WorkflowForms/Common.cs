@@ -336,7 +336,7 @@ namespace WorkflowForms
                     ulNumber = ulNumber * 10 + x;
                 }
             // Выделяем номер и контрольное число
-            if (ulNumber <= 1001998)
+            if (ulNumber / 100 <= 1001998)
                 return true;
             ulChecksum = digits[9] * 10 + digits[10];
             // Вычисляем контрольное число на основе номера

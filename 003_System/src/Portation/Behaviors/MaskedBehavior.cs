@@ -102,7 +102,7 @@ namespace Portation.Behaviors {
 
                     if (!MaskedCharacter.MaskedCharacters.Contains(this.Mask[i])) {
                         this.maskedText += this.Mask[i];
-                        this.unMaskedPositions.Add(i, this.Mask[i]);
+                        this.unMaskedPositions.Add(i - offset, this.Mask[i]);
                         // Extends the run of leading literals that the cursor may not enter.
                         if(minPosition + 1 == i) {
                             minPosition = i;

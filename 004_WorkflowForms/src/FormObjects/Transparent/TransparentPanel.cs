@@ -13,11 +13,7 @@ namespace FormObjects.Transparent
 
         public TransparentPanel()
         {
-            this.panel = new Xamarin.Forms.Grid
-            {
-                BackgroundColor = Xamarin.Forms.Color.Transparent,
-                InputTransparent = false
-            };
+            this.panel = new Xamarin.Forms.Grid { BackgroundColor = Xamarin.Forms.Color.Transparent };
             // An empty tap handler keeps the taps on the panel, away from the objects under it.
             this.panel.GestureRecognizers.Add(new Xamarin.Forms.TapGestureRecognizer());
             InnerViews.Add(this.panel);

@@ -22,7 +22,7 @@ namespace System.Runtime.Loader
 
         /// <summary>
         /// A relative name is resolved against BinDirectoryPath and tried first as given, then with
-        /// ".dll" added. If neither file exists, the name goes to Assembly.Load.
+        /// ".dll" added. If neither file exists, the name without ".dll" goes to Assembly.Load.
         /// </summary>
         public Assembly LoadFromAssemblyPath(string assemblyName)
         {
@@ -39,7 +39,7 @@ namespace System.Runtime.Loader
             {
                 return Assembly.LoadFrom(assemblyPath);
             }
-            return Assembly.Load(assemblyName);
+            return Assembly.Load(Path.GetExtension(assemblyName) == ".dll" ? Path.GetFileNameWithoutExtension(assemblyName) : assemblyName);
         }
     }
 }
