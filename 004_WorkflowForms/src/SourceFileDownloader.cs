@@ -98,16 +98,6 @@ namespace WorkflowForms
             worker = CreateWorker();
             worker.RunWorkerAsync();
 
-            if (Environment.UserInteractive)
-            {
-                bool ended = completedEvent.WaitOne(SHOW_FORM_DELAY);
-
-                if (!ended && worker.IsBusy)
-                {
-                    throw new Exception(StringManager.GetLogString("download_ended_early_error"));
-                }
-            }
-
             // Blocks until Worker_DoWork signals in its finally block, after success or failure
             // alike.
             completedEvent.WaitOne();

@@ -104,7 +104,7 @@ namespace WorkflowForms
 			{
 				var FormInfo = formInfoList.FirstOrDefault(form => form.Name == formName);
 				// Unchanged or unknown forms are skipped, so repeated saves send nothing.
-				if (FormInfo != null)
+				if (FormInfo != null && changedFormInfoList.Contains(FormInfo))
 				{
 					EngineConnection.Run(service => service.SetTableUserFormInfo(FormInfo));
 					// The mark is dropped right after the send is queued, whether or not the

@@ -3350,7 +3350,7 @@ namespace WorkflowForms
                     }
                     // The status bar is made unless StatusBar is false; its help-desk buttons follow
                     // the issue flags read above.
-                    if (false && ValueConverter.GetBoolValue(GetFormAttribute(node, STATUS_BAR_ELEMENT) ?? true))
+                    if (ValueConverter.GetBoolValue(GetFormAttribute(node, STATUS_BAR_ELEMENT) ?? true))
                     {
                         form.statusBar = new StatusBar();
                         form.Controls.Add(form.statusBar);

@@ -75,14 +75,20 @@ namespace ClientApp.Droid
         }
 
         /// <summary>
-        /// The top modal page (popups are modal pages) or the navigation's current page. A page
+        /// The top modal page (popups are modal pages) or the navigation's current page. The
+        /// pages on the way are shown by the platform (their alerts reach this screen); a page
         /// that becomes current appears, the one it replaces disappears.
         /// </summary>
         public Page CurrentPage()
         {
+            if (app.MainPage != null)
+                app.MainPage.IsPlatformEnabled = true;
             Page page = app.MainPage?.Navigation.ModalStack.LastOrDefault() ?? app.MainPage;
             while (page is NavigationPage navigationPage && navigationPage.CurrentPage != null)
+            {
+                page.IsPlatformEnabled = true;
                 page = navigationPage.CurrentPage;
+            }
             if (page != shownPage)
             {
                 shownPage?.SendDisappearing();
