@@ -26,7 +26,6 @@ namespace ClientApp.Droid
             DeviceServices.Register(screen);
             Device.InvokeOnMainThreadAsync(() => new WorkflowFormsApp().SendStart()).Wait();
             Console.WriteLine(ConsoleScreen.HELP);
-            new Thread(() => { while (true) { Thread.Sleep(2000); var t = Device.InvokeOnMainThreadAsync(() => 1); Console.Error.WriteLine($"DBG pool={ThreadPool.ThreadCount} pending={ThreadPool.PendingWorkItemCount} main={t.Wait(1000)}"); } }) { IsBackground = true }.Start();
 
             var lines = new BlockingCollection<string>();
             new Thread(() =>

@@ -1,0 +1,85 @@
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Common;
+using Newtonsoft.Json;
+using WorkflowForms;
+using WorkflowForms.Mobile;
+using WorkflowForms.WorkflowServer;
+using Xamarin.Forms;
+using Xunit;
+
+namespace WorkflowFormsTests
+{
+    [Collection("Engine")]
+    public class PagesTests : System.IDisposable
+    {
+        private readonly EngineServer server;
+        private readonly Screen screen = new Screen();
+
+        public PagesTests(EngineServer server) => this.server = server;
+
+        public void Dispose() => screen.Dispose();
+
+        [Fact]
+        public async Task SettingPageSavesTheParameters()
+        {
+            using EngineServer engine = await AppTests.Engine(("First", null), ("Second", null));
+            WorkflowFormsApp.AppParameters.MobileAppName = "First";
+            SettingPage page = await Screen.Push(() => new SettingPage());
+            await Screen.Main(() =>
+            {
+                var entries = Screen.Views<Entry>(page).ToList();
+                entries[0].Text = "http://127.0.0.1:9/";
+                entries[1].Text = "B.xml";
+                Screen.Views<Picker>(page).Single().SelectedIndex = 1;
+                ((IMenuItemController)page.ToolbarItems[0]).Activate();
+                return true;
+            });
+            await Screen.Until(() => Screen.Current != page);
+
+            var saved = JsonConvert.DeserializeObject<WorkflowFormsAppParameters>(File.ReadAllText(WorkflowFormsApp.ConfigFilePath));
+            Assert.Equal(("http://127.0.0.1:9/", "B.xml", "Second"), (saved.ServerUrl, saved.StartFormFileName, saved.MobileAppName));
+        }
+
+        [Fact]
+        public async Task FileExplorerListsFoldersThenFilesGoesInAndUp()
+        {
+            string root = Directory.CreateTempSubdirectory("explorer").FullName;
+            EngineServer.Write(root, "a.txt", "a");
+            EngineServer.Write(root, "z/b.txt", "b");
+            FileExplorerPage page = await Screen.Push(() => new FileExplorerPage(root));
+            ListView list = Screen.Views<ListView>(page).Single();
+            string[] Titles() => list.ItemsSource.Cast<DirectoryItem>().Select(item => item.Title).ToArray();
+
+            Assert.Equal(new[] { "z", "a.txt" }, Titles());
+            await Screen.Main(() =>
+            {
+                list.NotifyRowTapped(0, null);
+                return true;
+            });
+            Assert.Equal(new[] { "b.txt" }, Titles());
+            await Screen.Main(() =>
+            {
+                Screen.Views<Button>(page).Single().SendClicked();
+                return true;
+            });
+            Assert.Equal((new[] { "z", "a.txt" }, Path.GetFileName(root)), (Titles(), page.Title));
+        }
+
+        [Theory]
+        [InlineData(false, false, new string[0])]
+        [InlineData(true, false, new[] { "settings" })]
+        [InlineData(true, true, new[] { "settings", "write_to_us" })]
+        public async Task MessagePageOffersSettingsInDebugModeAndTheHelpDesk(bool debug, bool helpDesk, string[] items)
+        {
+            WorkflowServerClient.Start(helpDesk ? server.Url : "http://127.0.0.1:1/");
+            await Screen.Until(() => WorkflowServerClient.Enabled == helpDesk);
+            WorkflowFormsApp.AppParameters.IsDebugMode = debug;
+
+            MessagePage page = await Screen.Main(() => new MessagePage("title", "message", true));
+
+            Assert.Equal(items.Select(StringManager.GetSysString), page.ToolbarItems.Select(item => item.Text));
+        }
+    }
+}
