@@ -12,12 +12,11 @@ namespace WorkflowFormsTests
     public class FileSyncTests
     {
         private readonly EngineServer server;
-        private readonly string forms;
 
         public FileSyncTests(EngineServer server)
         {
             this.server = server;
-            forms = Path.Combine(server.Folder, "Sales", "Forms");
+            string forms = Path.Combine(server.Folder, "Sales", "Forms");
             EngineServer.Write(forms, "a.xml", "same");
             EngineServer.Write(forms, "sub/b.xml", "new");
             EngineServer.Write(forms, "n.xml", "n");

@@ -50,21 +50,21 @@ namespace WorkflowFormsTests
             EngineServer.Write(root, "z/b.txt", "b");
             FileExplorerPage page = await Screen.Push(() => new FileExplorerPage(root));
             ListView list = Screen.Views<ListView>(page).Single();
-            string[] Titles() => list.ItemsSource.Cast<DirectoryItem>().Select(item => item.Title).ToArray();
+            string Titles() => string.Join(" ", list.ItemsSource.Cast<DirectoryItem>().Select(item => item.Title));
 
-            Assert.Equal(new[] { "z", "a.txt" }, Titles());
+            Assert.Equal("z a.txt", Titles());
             await Screen.Main(() =>
             {
                 list.NotifyRowTapped(0, null);
                 return true;
             });
-            Assert.Equal(new[] { "b.txt" }, Titles());
+            Assert.Equal("b.txt", Titles());
             await Screen.Main(() =>
             {
                 Screen.Views<Button>(page).Single().SendClicked();
                 return true;
             });
-            Assert.Equal((new[] { "z", "a.txt" }, Path.GetFileName(root)), (Titles(), page.Title));
+            Assert.Equal(("z a.txt", Path.GetFileName(root)), (Titles(), page.Title));
         }
 
         [Theory]
