@@ -18,9 +18,6 @@ namespace ClientApp.Droid
         /// </summary>
         static void Main()
         {
-            // Assemblies asked for by file name (AssemblyKeeper: "Common.dll") are looked for in
-            // WorkflowBin and then in the working folder: the program's own folder, as on a phone.
-            Environment.CurrentDirectory = AppContext.BaseDirectory;
             PlatformServices.Init();
             var screen = new ConsoleScreen();
             DeviceServices.Register(screen);
