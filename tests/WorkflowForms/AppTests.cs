@@ -220,6 +220,21 @@ namespace WorkflowFormsTests
         }
 
         [Fact]
+        public void FormsStartLocaleSwitchesTheInterfaceLanguage()
+        {
+            try
+            {
+                new WorkflowForm(null, Path.Combine(FormEngine.CopyForms(), "Locale.xml"), FormEngine.App, new Dictionary<string, object>(), false, 1, false, false, false);
+
+                Assert.Equal("Сохранить", StringManager.GetSysString("save"));
+            }
+            finally
+            {
+                WorkflowFormsApp.Current.SetLocale(new CultureInfo("en-US"));
+            }
+        }
+
+        [Fact]
         public async Task UpdateCheckerAsksForARestartOnANewVersion()
         {
             using EngineServer engine = await Engine();

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using FormObjects.WorkflowEngineClientFiles;
@@ -101,6 +102,33 @@ namespace WorkflowFormsTests
             while (forms.Count < 2 && waited.Elapsed.TotalSeconds < 10);
             Assert.Equal("changed", forms.Single(f => f.Name == "A").TablesInfo[0].SortInfo);
             Assert.Equal("old", forms.Single(f => f.Name == "B").TablesInfo[0].SortInfo);
+        }
+
+        [Fact]
+        public async Task FormLogsOnAsAUserAndLoadsTheUsersSettings()
+        {
+            using EngineServer engine = await AppTests.Engine();
+            await engine.Connect("ann");
+            await EngineConnection.Client.SetTableUserFormInfo(new UserFormInfo { Name = "Child", TablesInfo = new List<UserTableInfo> { new UserTableInfo { Name = "t", SortInfo = "saved" } } });
+            await engine.Connect("");
+            EngineServer.Write(engine.Folder, "users.json", "{\"ann\": {\"password\": \"secret\", \"full_name\": \"Ann Lee\"}}");
+            var form = new WorkflowForm(null, Path.Combine(FormEngine.CopyForms(), "Child.xml"), FormEngine.App, new Dictionary<string, object>(), false, 1, false, false, false);
+            int changes = 0;
+            LoginChangedHandler counted = () => changes++;
+            form.LoginChanged += counted;
+            try
+            {
+                await Assert.ThrowsAsync<HttpRequestException>(() => form.LogonAsUser("ann", "wrong", false, false));
+                Assert.Equal(("", 0, null), (EngineConnection.UserName, changes, form.GetUserTableSortInfo("t")));
+
+                await form.LogonAsUser("ann", "secret", true, false);
+
+                Assert.Equal(("ann", "Ann Lee", 1, "saved"), (EngineConnection.UserName, EngineConnection.UserFullName, changes, form.GetUserTableSortInfo("t")));
+            }
+            finally
+            {
+                form.LoginChanged -= counted;
+            }
         }
     }
 }

@@ -1,8 +1,10 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Common;
 using Newtonsoft.Json;
+using Portation.Customs;
 using WorkflowForms;
 using WorkflowForms.Mobile;
 using WorkflowForms.WorkflowServer;
@@ -80,6 +82,38 @@ namespace WorkflowFormsTests
             MessagePage page = await Screen.Main(() => new MessagePage("title", "message", true));
 
             Assert.Equal(items.Select(StringManager.GetSysString), page.ToolbarItems.Select(item => item.Text));
+        }
+
+        private class Toasts : ITooltiper
+        {
+            public readonly List<string> Shown = new List<string>();
+
+            public void Show(string message, bool isLongDuration) => Shown.Add(message);
+        }
+
+        [Fact]
+        public async Task ImageViewerSavesTheImageToTheAlbumFromItsMenu()
+        {
+            string image = Path.Combine(Directory.CreateTempSubdirectory("image").FullName, System.Guid.NewGuid().ToString("N") + ".png");
+            File.WriteAllBytes(image, new byte[] { 1, 2, 3 });
+            var toasts = new Toasts();
+            DependencyService.RegisterSingleton<ITooltiper>(toasts);
+            DependencyService.RegisterSingleton((IPhotoLibrary)System.Activator.CreateInstance(typeof(ClientApp.Droid.PlatformServices).Assembly.GetType("ClientApp.Droid.PhotoLibrary")));
+            await Screen.Main(() => ImageViewer.Show(false, ImageSource.FromFile(image), image));
+            Page page = Screen.Current;
+            Button save = Screen.Views<Button>(page).Single();
+            var menu = (VisualElement)save.Parent;
+
+            await Screen.Main(() => { Screen.Views<ImageButton>(page).Last().SendClicked(); return true; });
+            await Screen.Until(() => menu.Opacity == 1);
+            Assert.True(menu.IsVisible && menu.Opacity == 1);
+            await Screen.Main(() => { save.SendClicked(); return true; });
+            await Screen.Until(() => toasts.Shown.Any());
+
+            string saved = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures), Path.GetFileName(image));
+            Assert.Equal(StringManager.GetSysString("file_saved_successfully"), toasts.Shown.Single());
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(saved));
+            File.Delete(saved);
         }
     }
 }
