@@ -40,9 +40,7 @@ namespace HelpDeskTests
         private async Task<WorkflowForm> ShowList(string user)
         {
             await server.Connect(user);
-            WorkflowForm form = new WorkflowForm(null, "resource://HelpDesk/XML/HelpDeskTask.xml", FormEngine.App, new Dictionary<string, object>(), false, 1, false, false, false);
-            await form.Show();
-            return form;
+            return await FormEngine.Show("resource://HelpDesk/XML/HelpDeskTask.xml");
         }
 
         private Task Post(string user, string type, string message) =>

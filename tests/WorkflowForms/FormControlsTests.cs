@@ -31,12 +31,10 @@ namespace WorkflowFormsTests
                 { "ValidationType", validationType },
                 { "Rows", new object[][] { new object[] { 1, "One" }, new object[] { 2, "Two" } } }
             };
-            WorkflowForm form = new WorkflowForm(null, Path.Combine(directory, "Controls.xml"), FormEngine.App, parameters, false, 1, false, false, false);
-            await form.Show();
-            return form;
+            return await FormEngine.Show(Path.Combine(directory, "Controls.xml"), parameters);
         }
 
-        private static Dictionary<string, object> Value(object value) => new Dictionary<string, object> { { "Value", value } };
+        private static Dictionary<string, object> Value(object value) => FormEngine.Value(value);
 
         private static string[] Texts(IContextMenu menu) => menu.GetContextMenu().Items.Cast<ToolStripItem>().Select(i => i.Text).ToArray();
 

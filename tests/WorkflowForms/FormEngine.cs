@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using WorkflowForms;
 using Xunit;
 
@@ -26,6 +28,18 @@ namespace WorkflowFormsTests
         });
 
         public static WorkflowFormsApp App => app.Value;
+
+        /// <summary>
+        /// The form at path, built and shown as the application shows a main form.
+        /// </summary>
+        public static async Task<WorkflowForm> Show(string path, Dictionary<string, object> parameters = null)
+        {
+            WorkflowForm form = new WorkflowForm(null, path, App, parameters ?? new Dictionary<string, object>(), false, 1, false, false, false);
+            await form.Show();
+            return form;
+        }
+
+        public static Dictionary<string, object> Value(object value) => new Dictionary<string, object> { { "Value", value } };
 
         /// <summary>
         /// A fresh copy of the test forms, since forms write files beside themselves.

@@ -18,14 +18,9 @@ namespace WorkflowFormsTests
     {
         private readonly string directory = FormEngine.CopyForms();
 
-        private async Task<WorkflowForm> Show(string file, Dictionary<string, object> parameters = null)
-        {
-            WorkflowForm form = new WorkflowForm(null, Path.Combine(directory, file), FormEngine.App, parameters ?? new Dictionary<string, object>(), false, 1, false, false, false);
-            await form.Show();
-            return form;
-        }
+        private Task<WorkflowForm> Show(string file, Dictionary<string, object> parameters = null) => FormEngine.Show(Path.Combine(directory, file), parameters);
 
-        private static Dictionary<string, object> Value(object value) => new Dictionary<string, object> { { "Value", value } };
+        private static Dictionary<string, object> Value(object value) => FormEngine.Value(value);
 
         private static bool CheckingFired(WorkflowForm form, string group) => (bool)form.GetProperty("CheckingFired", Value(group));
 
