@@ -40,8 +40,6 @@ namespace WorkflowForms
                 Page page = Xamarin.Forms.Application.Current.MainPage;
                 if (buttons == MessageBoxButtons.YesNo)
                     return await page.DisplayAlert(caption, text, StringManager.GetSysString("yes"), StringManager.GetSysString("no")) ? DialogResult.Yes : DialogResult.No;
-                if (buttons == MessageBoxButtons.OKCancel)
-                    return await page.DisplayAlert(caption, text, StringManager.GetSysString("ok"), StringManager.GetSysString("cancel")) ? DialogResult.OK : DialogResult.Cancel;
 
                 await page.DisplayAlert(caption, text, StringManager.GetSysString("ok"));
                 return DialogResult.OK;
