@@ -49,7 +49,7 @@ namespace WorkflowForms
         /// <summary>
         /// The program's data folder. The folder paths are worked out on every call.
         /// </summary>
-        public static string AppDataDirectoryPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "WorkflowForms");
+        public static string AppDataDirectoryPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "WorkflowForms");
 
         public static string AppTempDirectoryPath => Path.Combine(AppDataDirectoryPath, "Temp");
 
