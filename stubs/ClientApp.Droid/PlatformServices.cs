@@ -148,9 +148,13 @@ namespace ClientApp.Droid
             System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(uri.ToString()) { UseShellExecute = true });
         }
 
+        /// <summary>
+        /// As the device finishes the activity, the program ends once the calling code has returned
+        /// and what it queued on the main thread has run.
+        /// </summary>
         public void QuitApplication()
         {
-            Environment.Exit(0);
+            BeginInvokeOnMainThread(() => BeginInvokeOnMainThread(() => Environment.Exit(0)));
         }
 
         /// <summary>

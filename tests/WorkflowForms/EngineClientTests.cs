@@ -104,24 +104,28 @@ namespace WorkflowFormsTests
             Assert.Equal("old", forms.Single(f => f.Name == "B").TablesInfo[0].SortInfo);
         }
 
+        private static Task<WorkflowForm> ShowPlugins() => FormEngine.Show(Path.Combine(FormEngine.CopyForms(), "Plugins.xml"));
+
         [Fact]
         public async Task FormLogsOnAsAUserAndLoadsTheUsersSettings()
         {
             using EngineServer engine = await AppTests.Engine();
             await engine.Connect("ann");
-            await EngineConnection.Client.SetTableUserFormInfo(new UserFormInfo { Name = "Child", TablesInfo = new List<UserTableInfo> { new UserTableInfo { Name = "t", SortInfo = "saved" } } });
+            await EngineConnection.Client.SetTableUserFormInfo(new UserFormInfo { Name = "Plugins", TablesInfo = new List<UserTableInfo> { new UserTableInfo { Name = "t", SortInfo = "saved" } } });
             await engine.Connect("");
             EngineServer.Write(engine.Folder, "users.json", "{\"ann\": {\"password\": \"secret\", \"full_name\": \"Ann Lee\"}}");
-            var form = new WorkflowForm(null, Path.Combine(FormEngine.CopyForms(), "Child.xml"), FormEngine.App, new Dictionary<string, object>(), false, 1, false, false, false);
+            WorkflowForm form = await ShowPlugins();
             int changes = 0;
             LoginChangedHandler counted = () => changes++;
             form.LoginChanged += counted;
             try
             {
-                await Assert.ThrowsAsync<HttpRequestException>(() => form.LogonAsUser("ann", "wrong", false, false));
+                form.GetParameter("Password").SetValue("wrong");
+                await Assert.ThrowsAsync<HttpRequestException>(() => form.GetCommand("Logon").Execute());
                 Assert.Equal(("", 0, null), (EngineConnection.UserName, changes, form.GetUserTableSortInfo("t")));
 
-                await form.LogonAsUser("ann", "secret", true, false);
+                form.GetParameter("Password").SetValue("secret");
+                await form.GetCommand("Logon").Execute();
 
                 Assert.Equal(("ann", "Ann Lee", 1, "saved"), (EngineConnection.UserName, EngineConnection.UserFullName, changes, form.GetUserTableSortInfo("t")));
             }
@@ -129,6 +133,24 @@ namespace WorkflowFormsTests
             {
                 form.LoginChanged -= counted;
             }
+        }
+
+        [Fact]
+        public async Task TableSettingChangedInAFormIsSavedWhenItClosesAndReadBackAfterTheNextConnection()
+        {
+            await server.Connect("table-user");
+            await UserFormInfoData.Instance.LoadUserFormData();
+            WorkflowForm form = await ShowPlugins();
+            form.GetControl("Orders").GetWindowsControl.Text = "open only";
+
+            form.CloseForm(false, false);
+            var waited = Stopwatch.StartNew();
+            while (!(await EngineConnection.Client.GetTableUserFormInfo()).Forms.Any() && waited.Elapsed.TotalSeconds < 10)
+                await Task.Delay(50);
+            await server.Connect("table-user");
+            await UserFormInfoData.Instance.LoadUserFormData();
+
+            Assert.Equal("open only", (await ShowPlugins()).GetControl("Orders").GetWindowsControl.Text);
         }
     }
 }

@@ -100,18 +100,29 @@ namespace WorkflowFormsTests
             Assert.Contains(node, e.Message);
         }
 
+        private static Xamarin.Forms.Page Current => WorkflowFormsApp.MainNvigationPage.CurrentPage;
+
+        private static Task Back() => Xamarin.Forms.Device.InvokeOnMainThreadAsync(() => WorkflowFormsApp.MainNvigationPage.SendBackButtonPressed());
+
         [Fact]
-        public async Task ChildFormOpensAndCloses()
+        public async Task ChildFormOpensWithItsParametersAndBackClosesItUnlessLocked()
         {
-            WorkflowForm form = await Show("Main.xml");
-            WorkflowForm child = (WorkflowForm)await form.ShowForm(form, "Child.xml", false, new Dictionary<string, object> { { "From", "Main" } }, 1, false, false, false);
-            Assert.Equal("Main", child.GetParameter("From").GetValue());
-            Assert.Same(child.Page, WorkflowFormsApp.MainNvigationPage.CurrentPage);
+            WorkflowForm form = await Show("Plugins.xml");
+            await form.GetCommand("OpenChild").Execute();
+            WorkflowForm child = (WorkflowForm)System.Windows.Forms.Form.ActiveForm;
+            Assert.Equal("Plugins", child.GetParameter("From").GetValue());
+            bool closed = false;
+            child.FormClosed += (sender, e) => closed = true;
 
-            child.CloseForm(false, false);
+            Guid command = Guid.NewGuid();
+            child.AddLockPanel(command);
+            await Back();
+            Assert.Same(child.Page, Current);
+            child.RemoveLockPanel(command);
+            await Back();
 
-            Assert.True(child.IsClosed);
-            Assert.Same(form.Page, WorkflowFormsApp.MainNvigationPage.CurrentPage);
+            Assert.True(closed && child.IsClosed);
+            Assert.Same(form.Page, Current);
         }
     }
 }

@@ -115,5 +115,28 @@ namespace WorkflowFormsTests
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(saved));
             File.Delete(saved);
         }
+
+        [Fact]
+        public async Task FormCommandsShowTheImageViewerAndAContextMenuWhosePickedItemRunsItsCommands()
+        {
+            string directory = FormEngine.CopyForms();
+            WorkflowForm form = await FormEngine.Show(Path.Combine(directory, "Plugins.xml"));
+            form.Page.IsPlatformEnabled = true;
+            MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) => sheet.SetResult("Pick"));
+            try
+            {
+                await Screen.Main(() => form.GetCommand("ShowMenu").Execute());
+                await Screen.Until(() => form.Text.EndsWith("Picked"));
+                Assert.EndsWith("Picked", form.Text);
+            }
+            finally
+            {
+                MessagingCenter.Unsubscribe<Page, Xamarin.Forms.Internals.ActionSheetArguments>(this, Page.ActionSheetSignalName);
+            }
+
+            await Screen.Main(() => form.GetCommand("ShowImage").Execute());
+
+            Assert.Contains(Screen.Views<Image>(Screen.Current), image => (image.Source as FileImageSource)?.File == Path.Combine(directory, "image.png"));
+        }
     }
 }

@@ -226,6 +226,7 @@ namespace System.Windows.Forms
         /// </summary>
         private void FormPageBackButtonPressed(object sender, FormClosingEventArgs e)
         {
+            e.Cancel = false;
             OnFormClosing(e);
             if (!e.Cancel)
                 OnFormClosed(new FormClosedEventArgs());
