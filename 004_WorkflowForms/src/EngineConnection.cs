@@ -38,6 +38,11 @@ namespace WorkflowForms
         public static string UserFullName { get; private set; }
 
         /// <summary>
+        /// The requests that Run has started; done once all of them have finished.
+        /// </summary>
+        public static Task Running { get; private set; } = Task.CompletedTask;
+
+        /// <summary>
         /// Connects to the engine at serverUrl: a refused licence throws LicenseException, a licence that ends
         /// soon fills Client.LicenseExpiringDateTime; then logs on (anonymously for an empty user name).
         /// </summary>
@@ -83,7 +88,7 @@ namespace WorkflowForms
         public static void Run(Func<IWorkflowEngineClient, Task> action)
         {
             IWorkflowEngineClient client = Client;
-            Task.Run(async () =>
+            Running = Task.WhenAll(Running, Task.Run(async () =>
             {
                 try
                 {
@@ -93,7 +98,7 @@ namespace WorkflowForms
                 {
                     Logger.Write(new LogEntry { Message = StringManager.GetLogString("engine_request_error") + e.ToPrettyString(), Severity = EventLogEntryType.Error });
                 }
-            });
+            }));
         }
     }
 }

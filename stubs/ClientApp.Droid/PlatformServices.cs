@@ -149,12 +149,16 @@ namespace ClientApp.Droid
         }
 
         /// <summary>
-        /// As the device finishes the activity, the program ends once the calling code has returned
-        /// and what it queued on the main thread has run.
+        /// As the device finishes the activity, the program ends once the calling code has returned,
+        /// what it queued on the main thread has run and the engine requests it started have finished.
         /// </summary>
         public void QuitApplication()
         {
-            BeginInvokeOnMainThread(() => BeginInvokeOnMainThread(() => Environment.Exit(0)));
+            BeginInvokeOnMainThread(() => BeginInvokeOnMainThread(() =>
+            {
+                WorkflowForms.EngineConnection.Running.Wait();
+                Environment.Exit(0);
+            }));
         }
 
         /// <summary>
