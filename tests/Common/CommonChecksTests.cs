@@ -54,6 +54,12 @@ namespace CommonTests
         public void Wildcard(string value, string wildcard, bool expected) => Assert.Equal(expected, Checks.IsMatchWildcard(value, wildcard));
 
         [Fact]
+        public void BlendMovesFromFirstColorTowardSecond()
+        {
+            Assert.Equal(System.Drawing.Color.FromArgb(175, 125, 100), Checks.BlendColors(System.Drawing.Color.FromArgb(200, 100, 100), System.Drawing.Color.FromArgb(100, 200, 100), 0.25));
+        }
+
+        [Fact]
         public void TrimsPathInvalidChars()
         {
             char s = Path.DirectorySeparatorChar;

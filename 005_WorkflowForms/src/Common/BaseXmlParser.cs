@@ -135,10 +135,13 @@ namespace Common
 
             try
             {
-                // Nullable and plain forms share one converter. Any other T, and any converter
-                // error, ends in InvalidXmlException carrying the inner exception text.
+                // Nullable and plain forms share one converter; a nullable enum is parsed by its
+                // underlying enum type. Any other T, and any converter error, ends in
+                // InvalidXmlException carrying the inner exception text.
                 if (typeof(T).IsEnum)
                     res = WorkflowForms.ValueConverter.GetEnumValue<T>(value);
+                else if (Nullable.GetUnderlyingType(typeof(T))?.IsEnum == true)
+                    res = Enum.Parse(Nullable.GetUnderlyingType(typeof(T)), value, true);
                 else if (typeof(T) == typeof(string))
                     res = WorkflowForms.ValueConverter.GetStringValue(value);
                 else if (typeof(T) == typeof(int) || typeof(T) == typeof(int?))

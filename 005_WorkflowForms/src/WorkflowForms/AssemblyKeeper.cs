@@ -20,7 +20,7 @@ namespace WorkflowForms
         private static Dictionary<(string assemblyName, string typeName), Type> types = new Dictionary<(string assemblyName, string typeName), Type>();
         private static Dictionary<(string assemblyName, string typeName), Type> attributedTypes = new Dictionary<(string assemblyName, string typeName), Type>();
         private static Dictionary<string, ImageSource> pictures = new Dictionary<string, ImageSource>();
-        private static List<Type> formObjectsTypes;
+        private static Dictionary<string, List<Type>> formObjectsTypes = new Dictionary<string, List<Type>>();
 
         public static ImageSource GetPicture(string assemblyName, string pictureName)
         {
@@ -66,16 +66,16 @@ namespace WorkflowForms
 
         private static List<Type> GetAssemblyTypes(string assemblyName)
         {
-            // The list is built on the first call and returned on every later call.
-            if (formObjectsTypes != null)
-                return formObjectsTypes;
+            // The list is built on the first call for an assembly and returned on every later call.
+            if (formObjectsTypes.ContainsKey(assemblyName))
+                return formObjectsTypes[assemblyName];
 
             var assembly = GetAssembly(assemblyName);
             if (assembly == null)
                 throw new Exception(string.Format(StringManager.GetLogString("load_assembly_failed"), assemblyName));
 
-            formObjectsTypes = assembly.GetTypes().ToList();
-            return formObjectsTypes;
+            formObjectsTypes[assemblyName] = assembly.GetTypes().ToList();
+            return formObjectsTypes[assemblyName];
         }
 
         public static Assembly GetAssembly(string assemblyName)

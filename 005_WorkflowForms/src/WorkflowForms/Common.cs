@@ -14,16 +14,15 @@ namespace WorkflowForms
     public static class Common
     {
         /// <summary>
-        /// Returns the lower channel plus the given fraction of the gap, so the order of a and b
-        /// does not matter. Example: a=200, b=100, amount=0.25 gives 100 + 25 = 125. An amount
-        /// outside 0..1 can make Convert.ToByte throw.
+        /// Moves from a toward b by the given fraction of the gap. Example: a=200, b=100,
+        /// amount=0.25 gives 200 - 25 = 175. An amount outside 0..1 can make Convert.ToByte throw.
         /// </summary>
         private static byte MergeColorChannel(byte a, byte b, double amount)
         {
             byte min = a < b ? a : b;
             byte max = a > b ? a : b;
 
-            return (byte)(min + Convert.ToByte((max - min) * amount));
+            return (byte)(a < b ? min + Convert.ToByte((max - min) * amount) : max - Convert.ToByte((max - min) * amount));
         }
         /// <summary>
         /// Mixes two colors

@@ -25,8 +25,8 @@ namespace WorkflowForms
             // into '.'.
             string fullResName = resPath.Replace('/', '.');
 
-            // LoadFromAssemblyPath needs an absolute path to the assembly file. It returns null if
-            // no resource has that name.
+            // LoadFromAssemblyPath takes the assembly's name and finds it in the bin folder.
+            // GetManifestResourceStream returns null if no resource has that name.
             Assembly asm = AssemblyLoadContext.Default.LoadFromAssemblyPath(fullAssemblyName);
             Stream stream = asm.GetManifestResourceStream(fullResName);
             return stream;

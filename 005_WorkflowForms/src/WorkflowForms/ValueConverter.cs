@@ -441,8 +441,7 @@ namespace WorkflowForms
 
 		public static T GetEnumValue<T>(object value)
 		{
-			// With a null default a bad value throws, but a null or empty input passes null to
-			// Enum.Parse, which throws ArgumentNullException.
+			// With a null default a bad, null or empty value throws the value_is_not_enum error.
 			return TryGetEnumValue<T>(value, null);
 		}
 
@@ -455,10 +454,10 @@ namespace WorkflowForms
         public static T TryGetEnumValue<T>(object value, string DefaultValue)
         {
             object cleanValue = GetScalarValue(value);
-            if (cleanValue == null)
+            if (cleanValue == null && DefaultValue != null)
                 return (T)Enum.Parse(typeof(T), DefaultValue, true);
             
-            string s = cleanValue.ToString();
+            string s = cleanValue?.ToString();
             try
             {
                 // Parsing ignores case and also accepts numeric strings, even ones that are not
