@@ -31,6 +31,10 @@ namespace Tests.Portation
             Assert.Equal("OK", text.Text);
             Assert.Equal((TextAlignment.End, TextAlignment.End), (text.VerticalTextAlignment, text.HorizontalTextAlignment));
             Assert.Equal(Xamarin.Forms.Color.Red, frame.BackgroundColor);
+            foreach (var view in ((Grid)frame.Content).Children.Append(frame.Content).Append(frame))
+                ((IVisualElementController)view).IsPlatformEnabled = true;
+            frame.Layout(new Xamarin.Forms.Rectangle(0, 0, 200, 50));
+            Assert.Equal(new Xamarin.Forms.Rectangle(0, 0, 190, 40), text.Bounds);
         }
 
         [Fact]
@@ -170,6 +174,38 @@ namespace Tests.Portation
             Assert.True(await clicked.Task.WaitAsync(TimeSpan.FromSeconds(5)));
             Assert.Equal(new[] { "Copy" }, shown);
             MessagingCenter.Unsubscribe<Page, Xamarin.Forms.Internals.ActionSheetArguments>(this, Page.ActionSheetSignalName);
+        }
+
+        [Fact]
+        public void ContextMenuDismissedClicksNothing()
+        {
+            var form = new Form(false);
+            ((IVisualElementController)form.Page).IsPlatformEnabled = true;
+            var menu = new ContextMenuStrip();
+            var blank = new ToolStripMenuItem { Text = "" };
+            menu.Items.Add(blank);
+            var clicked = 0;
+            blank.Click += (s, e) => clicked++;
+            MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => args.SetResult(null));
+
+            menu.Show(form, "Cancel");
+
+            MessagingCenter.Unsubscribe<Page, Xamarin.Forms.Internals.ActionSheetArguments>(this, Page.ActionSheetSignalName);
+            Assert.Equal(0, clicked);
+        }
+
+        [Fact]
+        public void StripAndTabCollectionsTakeAddedItems()
+        {
+            var image = ImageSource.FromFile("copy.png");
+            var items = new ContextMenuStrip().Items;
+            var tabs = new TabControl();
+
+            Assert.Same(image, items.Add(image).ImageSource);
+            var copy = items.Add("Copy", image, null);
+            Assert.Equal((image, "Copy", 2), (copy?.ImageSource, copy?.Text, items.Count));
+            tabs.TabPages.Add(new TabPage("One"));
+            Assert.Empty(tabs.TabPages);
         }
 
         [Fact]

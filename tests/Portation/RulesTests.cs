@@ -52,6 +52,17 @@ namespace Tests.Portation
             Assert.Equal(shown, ((Entry)textBox.View).Text);
         }
 
+        [Fact]
+        public void MaskedBehaviorShapesAPlainEntry()
+        {
+            var entry = new Entry();
+            entry.Behaviors.Add(new MaskedBehavior { Mask = "000-0" });
+
+            entry.Text = "12";
+
+            Assert.Equal("12_-_", entry.Text);
+        }
+
         [Theory]
         [InlineData(ContentAlignment.TopLeft, TextAlignment.Start, TextAlignment.Start)]
         [InlineData(ContentAlignment.MiddleCenter, TextAlignment.Center, TextAlignment.Center)]
@@ -89,6 +100,16 @@ namespace Tests.Portation
             var image = ((Grid)((Frame)button.View).Content).Children[1];
 
             Assert.Equal((vertical, horizontal), (image.VerticalOptions.Alignment.ToString(), image.HorizontalOptions.Alignment.ToString()));
+        }
+
+        [Theory]
+        [InlineData(ImageLayout.Stretch, Aspect.Fill)]
+        [InlineData(ImageLayout.Zoom, Aspect.AspectFit)]
+        public void ButtonBackgroundImageLayoutBecomesAspect(ImageLayout layout, Aspect aspect)
+        {
+            var button = new SwfButton { BackgroundImageLayout = layout };
+
+            Assert.Equal(aspect, ((Xamarin.Forms.Image)((Grid)((Frame)button.View).Content).Children[0]).Aspect);
         }
 
         [Theory]

@@ -87,6 +87,7 @@ namespace Portation.Behaviors {
             this.unMaskedPositions = new Dictionary<int, char>();
             this.maskedPositions = new Dictionary<int, char>();
             this.maskedText = String.Empty;
+            this.minPosition = -1;
 
             if (this.Mask != null) {
                 bool skipPos = false;
@@ -119,7 +120,7 @@ namespace Portation.Behaviors {
                 }
             }
             // Moves minPosition one past the last leading literal.
-            minPosition = minPosition > 0 ? minPosition + 1 : minPosition;
+            minPosition++;
         }
 
         private void OnMaskChanged() {
@@ -230,7 +231,7 @@ namespace Portation.Behaviors {
             // TextChanged pass.
             if (this.View?.Text != text) {
                 this.View.Text = text;
-                if ((this.View as ICustomInputView).SetCursorPosition != null) {
+                if ((this.View as ICustomInputView)?.SetCursorPosition != null) {
                     (this.View as ICustomInputView).SetCursorPosition(this.cursorPosition, 0);
                 }
                 
@@ -287,7 +288,7 @@ namespace Portation.Behaviors {
                 i++;
             }
             
-            if (this.oldText?.Length > cursorPos &&  this.oldText?.Length < newText.Length && (this.View as ICustomInputView).CursorPosition >= cursorPos) {
+            if (this.oldText?.Length > cursorPos &&  this.oldText?.Length < newText.Length && (this.View as ICustomInputView)?.CursorPosition >= cursorPos) {
                 // After typing into a '_' slot, the cursor skips over any literals that follow it.
                 if (this.oldText[cursorPos] == '_') {
                     ExecuteActionForUnMaskedSymbolsForward(++cursorPos, parameter => { cursorPos++; });
@@ -296,7 +297,7 @@ namespace Portation.Behaviors {
             // On deletion the cursor steps back one, or follows the view's cursor when the gap is
             // more than one.
             if (this.oldText?.Length > newText.Length) {
-                if ((this.View as ICustomInputView).CursorPosition < cursorPos || (this.View as ICustomInputView).CursorPosition == newText.Length) {
+                if ((this.View as ICustomInputView)?.CursorPosition < cursorPos || (this.View as ICustomInputView)?.CursorPosition == newText.Length) {
                     if ((this.View as ICustomInputView).CursorPosition != maskedText?.Length - 1) {
                         if (cursorPos - (this.View as ICustomInputView).CursorPosition > 1) {
                             cursorPos = (this.View as ICustomInputView).CursorPosition;

@@ -30,7 +30,7 @@ namespace System.Windows.Forms
             // the label's text alignment rather than by moving the label.
             buttonText = new Portation.CustomLabel()
             {
-                Margin = -100,
+                Margin = 0,
                 HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand,
                 VerticalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand,
                 VerticalTextAlignment = Xamarin.Forms.TextAlignment.Center,
@@ -144,10 +144,10 @@ namespace System.Windows.Forms
             switch (imageLayout)
             {
                 case ImageLayout.Stretch:
-                    buttonBackgroundImage.Aspect = Aspect.AspectFill;
+                    buttonBackgroundImage.Aspect = Aspect.Fill;
                     break;
                 case ImageLayout.Zoom:
-                    buttonBackgroundImage.Aspect = Aspect.Fill;
+                    buttonBackgroundImage.Aspect = Aspect.AspectFit;
                     break;
                 default:
                     buttonBackgroundImage.Aspect = Aspect.AspectFit;

@@ -30,7 +30,7 @@ namespace System.Windows.Forms
                 var action = await form.Page.DisplayActionSheet(null, cancelText, null, list.Keys.ToArray());
                 // Cancel or dismissal gives the cancel text or null, which match no item, so no
                 // click fires.
-                if (list.ContainsKey(action ?? string.Empty)) {
+                if (action != null && list.ContainsKey(action)) {
                     list[action].OnClick(new EventArgs());
                 }
             }

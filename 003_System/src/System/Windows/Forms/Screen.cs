@@ -9,13 +9,13 @@ namespace System.Windows.Forms
         /// origin at zero.
         /// </summary>
         public static Screen PrimaryScreen =>
-            new Screen { Bounds = new Rectangle(0, 0, Device.Info.ScaledScreenSize.Width, Device.Info.ScaledScreenSize.Height) };
+            new Screen { Primary = true, Bounds = new Rectangle(0, 0, Device.Info.ScaledScreenSize.Width, Device.Info.ScaledScreenSize.Height) };
 
         /// <summary>
         /// Вызывается только в showDialog
         /// </summary>
         public static Screen[] AllScreens =>
-            new Screen[] { new Screen { Bounds = new Rectangle(0, 0, Device.Info.ScaledScreenSize.Width, Device.Info.ScaledScreenSize.Height) } };
+            new Screen[] { new Screen { Primary = true, Bounds = new Rectangle(0, 0, Device.Info.ScaledScreenSize.Width, Device.Info.ScaledScreenSize.Height) } };
 
         /// <summary>
         /// Определяеет только в showDialog
@@ -25,7 +25,7 @@ namespace System.Windows.Forms
         /// <summary>
         /// только System.Windows.Forms.Screen.PrimaryScreen
         /// </summary>
-        public bool Primary { get; }
+        public bool Primary { get; private set; }
 
         /// <summary>
         /// Вызывается только в showDialog или windows.form

@@ -28,7 +28,7 @@ namespace System.Windows.Forms
     {
         public TabControl()
         {
-
+            TabPages = new TabPageCollection(this);
         }
 
         /// <summary>
@@ -92,11 +92,11 @@ namespace System.Windows.Forms
             }
 
             /// <summary>
-            /// Returns null rather than an empty enumerator, so a foreach over TabPages throws.
+            /// The collection keeps nothing, so it enumerates as empty.
             /// </summary>
             public IEnumerator GetEnumerator()
             {
-				return null;
+				return Array.Empty<TabPage>().GetEnumerator();
             }
         }
 

@@ -25,8 +25,10 @@ namespace System.Windows.Forms
 
         public ToolStripItem Add(string text, ImageSource image, EventHandler onClick)
         {
-            // Adds nothing and returns null; the image, text and handler are dropped.
-            return null;
+            var value = new ToolStripItem { Text = text, ImageSource = image };
+            value.Click += onClick;
+            InnerList.Add(value);
+            return value;
         }
 
         public int Add(ToolStripItem value)
@@ -36,8 +38,7 @@ namespace System.Windows.Forms
 
         public ToolStripItem Add(ImageSource image)
         {
-            // The image is not assigned to the new item.
-            var value = new ToolStripItem();
+            var value = new ToolStripItem { ImageSource = image };
             InnerList.Add(value);
             return value;
         }
