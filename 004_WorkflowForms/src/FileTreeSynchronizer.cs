@@ -121,8 +121,8 @@ namespace WorkflowForms
 
             var itemsPaths = items.Select(x => x.path).ToList();
             // Any local entry that is neither listed nor an ancestor of a listed item is removed,
-            // resolved against downloadPath.
-            var pathToDelete = files.Except(newDirectories).Where(x => !itemsPaths.Contains(x)).Select(x => Path.Combine(downloadPath, x)).ToList();
+            // resolved against root.
+            var pathToDelete = files.Except(newDirectories).Where(x => !itemsPaths.Contains(x)).Select(x => Path.Combine(root, x)).ToList();
             foreach (var path in pathToDelete)
             {
                 // Anything that is not an existing file is treated as a folder.

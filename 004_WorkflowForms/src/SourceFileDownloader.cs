@@ -101,6 +101,7 @@ namespace WorkflowForms
             // Blocks until Worker_DoWork signals in its finally block, after success or failure
             // alike.
             completedEvent.WaitOne();
+            completedEvent.Dispose();
 
             // A worker exception is rethrown here, wrapped with the original's text.
             if (lastException != null)

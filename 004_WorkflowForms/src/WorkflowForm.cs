@@ -1721,9 +1721,9 @@ namespace WorkflowForms
         }
         public async void Close()
         {
-            // Only the top popup is popped when any popup is open, whichever form called Close; a
-            // popup form must therefore be the top of the popup stack for this to close itself.
-            if (PopupNavigation.Instance.PopupStack.Any())
+            // A popup form pops only the top popup; it must therefore be the top of the popup
+            // stack for this to close itself.
+            if (this.IsPopup && PopupNavigation.Instance.PopupStack.Any())
             {
                 await PopupNavigation.Instance.PopAsync();
             }
@@ -1738,7 +1738,7 @@ namespace WorkflowForms
                 }
                 else
                 {
-                    await WorkflowFormsApp.MainNvigationPage.PopAsync().ConfigureAwait(false); 
+                    await WorkflowFormsApp.MainNvigationPage.PopAsync(); 
                 }
             }
             else
@@ -4692,9 +4692,8 @@ namespace WorkflowForms
                 int colorCountXml = 0;
                 int colorCountDictionary = 0;
 
-                // Appearance is accessed without a null check, so a form without an Appearance
-                // element throws here, and LoadSettings turns that into the error status.
-                if (document[FORM_ELEMENT][APPEARANCE_ELEMENT]["Colors"] != null
+                // A form without an Appearance element has no colors and no font styles to count.
+                if (document[FORM_ELEMENT][APPEARANCE_ELEMENT]?["Colors"] != null
                     && document[FORM_ELEMENT][APPEARANCE_ELEMENT]["Colors"].SelectNodes("Color") != null)
                 {
                     colorCountXml = document[FORM_ELEMENT][APPEARANCE_ELEMENT]["Colors"].SelectNodes("Color").Count;
@@ -4709,7 +4708,7 @@ namespace WorkflowForms
                 int fontCountXml = 0;
                 int fontCountDictionary = 0;
 
-                if (document[FORM_ELEMENT][APPEARANCE_ELEMENT][FONT_STYLES_ELEMENT] != null
+                if (document[FORM_ELEMENT][APPEARANCE_ELEMENT]?[FONT_STYLES_ELEMENT] != null
                     && document[FORM_ELEMENT][APPEARANCE_ELEMENT][FONT_STYLES_ELEMENT].SelectNodes("FontStyle") != null)
                 {
                     fontCountXml = document[FORM_ELEMENT][APPEARANCE_ELEMENT][FONT_STYLES_ELEMENT].SelectNodes("FontStyle").Count;

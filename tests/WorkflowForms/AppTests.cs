@@ -128,6 +128,16 @@ namespace WorkflowFormsTests
         }
 
         [Theory]
+        [InlineData("https://engine.test:8443", "https://engine.test:8443/")]
+        [InlineData("127.0.0.1:5080", "http://127.0.0.1:5080/")]
+        public async Task EnginePathKeepsTheSchemeAndAddsHttpWhenMissing(string address, string path)
+        {
+            StartPage page = await Screen.Main(() => new StartPage());
+
+            Assert.Equal(path, Screen.Call(page, "GetValidEnginePath", address));
+        }
+
+        [Theory]
         [InlineData(0, "")]
         [InlineData(1, "Only")]
         public async Task NoneOrOneMobileAppIsTakenAtOnce(int count, string saved)
@@ -161,6 +171,35 @@ namespace WorkflowFormsTests
 
             Assert.Equal("Second", WorkflowFormsApp.AppParameters.MobileAppName);
             Assert.True(File.Exists(Path.Combine(WorkflowFormsApp.WorkflowFormDirectoryPath, "OtherStart.xml")));
+        }
+
+        /// <summary>
+        /// The picked app has no start form, or is gone from the engine so that its download fails.
+        /// </summary>
+        [Theory]
+        [InlineData(false, "form_not_exists")]
+        [InlineData(true, "server_connection_error")]
+        public async Task PickedMobileAppThatDoesNotOpenTellsWhyAndStopsTheSpinner(bool gone, string message)
+        {
+            using EngineServer engine = await Engine(("Only", null));
+            File.Delete(Path.Combine(engine.Folder, "Only/Forms/OtherStart.xml"));
+            StartPage page = await Screen.Push(() => new StartPage());
+            typeof(StartPage).GetField("mobileAppsDictionary", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, await WorkflowFormsApp.Current.GetMobileApps());
+            await (Task)Screen.Call(page, "PrepareMobileAppSelection");
+            if (gone)
+                Directory.Delete(Path.Combine(engine.Folder, "Only"), true);
+
+            await Screen.Main(() =>
+            {
+                Screen.Views<Picker>(page).Single().SelectedIndex = 0;
+                Screen.Views<Button>(page).Single().SendClicked();
+                return true;
+            });
+            string info = StringManager.GetSysString(message) + " " + StringManager.GetSysString("try_again");
+            ActivityIndicator spinner = Screen.Views<ActivityIndicator>(page).Single();
+            await Screen.Until(() => Screen.Views<Label>(page).Any(label => label.Text == info) && !spinner.IsRunning);
+
+            Assert.True(await Screen.Main(() => Screen.Views<Label>(page).Any(label => label.Text == info) && !spinner.IsRunning));
         }
 
         [Theory]

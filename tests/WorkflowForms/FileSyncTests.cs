@@ -53,7 +53,7 @@ namespace WorkflowFormsTests
 
             string staged = WorkflowFormsApp.WorkflowBinDirectoryPath;
             Assert.Equal(new[] { "Plugin.dll", "_delete.manifest" }, Directory.GetFiles(staged).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
-            var manifest = File.ReadAllLines(Path.Combine(staged, "_delete.manifest")).Select(Path.GetFileName).ToList();
+            var manifest = File.ReadAllLines(Path.Combine(staged, "_delete.manifest")).ToList();
             Assert.Contains("Tests.dll", manifest);
             Assert.DoesNotContain("WorkflowEngine.dll", manifest);
         }

@@ -23,11 +23,13 @@ namespace WorkflowFormsTests
 
         public void Dispose() => screen.Dispose();
 
-        [Fact]
-        public async Task SettingPageSavesTheParameters()
+        [Theory]
+        [InlineData("First")]
+        [InlineData("")]
+        public async Task SettingPageSavesTheParameters(string savedMobileApp)
         {
             using EngineServer engine = await AppTests.Engine(("First", null), ("Second", null));
-            WorkflowFormsApp.AppParameters.MobileAppName = "First";
+            WorkflowFormsApp.AppParameters.MobileAppName = savedMobileApp;
             SettingPage page = await Screen.Push(() => new SettingPage());
             await Screen.Main(() =>
             {

@@ -45,9 +45,8 @@ namespace WorkflowForms.Mobile
                     async () => { return await WorkflowFormsApp.Current.GetMobileApps(); }
                 ).Result;
 
-            // The indexer throws KeyNotFoundException when the saved MobileAppName is not a key in
-            // the fetched list, so the page cannot open in that case.
-            var mobileAppName = mobileAppsDictionary[WorkflowFormsApp.AppParameters.MobileAppName];
+            // A saved MobileAppName that is not a key in the fetched list leaves the picker empty.
+            mobileAppsDictionary.TryGetValue(WorkflowFormsApp.AppParameters.MobileAppName, out var mobileAppName);
 
             var mobileAppLabel = new Label { Text = "MobileApp" };
 
@@ -88,10 +87,9 @@ namespace WorkflowForms.Mobile
             WorkflowFormsApp.AppParameters.StartFormFileName = startFormFileNameEntry.Text;
             WorkflowFormsApp.AppParameters.AnonymousUserName = anonymousUserNameEntry.Text;
             WorkflowFormsApp.AppParameters.AnonymousPassword = anonymousPasswordEntry.Text;
-            // SelectedIndex is -1 when nothing is picked, and indexing the key list with it throws
-            // ArgumentOutOfRangeException. All earlier fields have already been assigned by then
-            // but not saved.
-            WorkflowFormsApp.AppParameters.MobileAppName = mobileAppsDictionary.Keys.ToList()[mobileAppPicker.SelectedIndex];
+            // SelectedIndex is -1 when nothing is picked; the saved MobileAppName is then kept.
+            if (mobileAppPicker.SelectedIndex >= 0)
+                WorkflowFormsApp.AppParameters.MobileAppName = mobileAppsDictionary.Keys.ToList()[mobileAppPicker.SelectedIndex];
 
             WorkflowFormsApp.Current.SaveAppParameters();
             // Parameters are persisted before popping, so the previous page sees the new values

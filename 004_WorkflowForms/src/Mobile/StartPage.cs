@@ -214,9 +214,12 @@ namespace WorkflowForms.Mobile
 			// isPickMobileApp. Until then every tap runs Init again.
 			if (isPickMobileApp && appListPicker.SelectedItem != null)
 			{
+				if (IsBusy)
+					return;
 				IsBusy = true;
 				PickMobileApp(appListPicker.SelectedIndex);
 				await LoadAndShowForm();
+				IsBusy = false;
 			}
 			else
 				await Init();
@@ -362,6 +365,7 @@ namespace WorkflowForms.Mobile
 				// This page is removed after the main form is loaded, so back navigation cannot
 				// return to it.
 				Navigation.RemovePage(this);
+				(Application.Current as WorkflowFormsApp).AppThemeChanged -= StartPageAppThemeChanged;
 			});
 		}
 
@@ -406,7 +410,7 @@ namespace WorkflowForms.Mobile
 				if (!path.StartsWith(Uri.UriSchemeHttp + Uri.SchemeDelimiter) && !path.StartsWith(Uri.UriSchemeHttps + Uri.SchemeDelimiter))
 					path = Uri.UriSchemeHttp + Uri.SchemeDelimiter + path;
 
-				UriBuilder builder = new UriBuilder(path) { Scheme = Uri.UriSchemeHttp };
+				UriBuilder builder = new UriBuilder(path);
 				result = builder.ToString();
 			}
 			catch
@@ -451,9 +455,16 @@ namespace WorkflowForms.Mobile
 
 		private async Task<bool> SourceFileDownload()
 		{
-			await (Application.Current as WorkflowFormsApp).SourceFileDownload(true, true);
-			// This always returns true. Failures show up only as exceptions from the download
-			// itself.
+			try
+			{
+				await (Application.Current as WorkflowFormsApp).SourceFileDownload(true, true);
+			}
+			catch (Exception e)
+			{
+				// A failed download is shown and gives false, so the caller opens no form.
+				await ResetAfterError(StringManager.GetSysString("server_connection_error") + " " + StringManager.GetSysString("try_again"), e.Message, StringManager.GetSysString("error"));
+				return false;
+			}
 			return true;
 		}
 
