@@ -25,9 +25,9 @@ namespace System.Windows.Forms
 
         public ToolStripItem Add(string text, ImageSource image, EventHandler onClick)
         {
-            var value = new ToolStripItem { Text = text, ImageSource = image };
+            var value = Add(image);
+            value.Text = text;
             value.Click += onClick;
-            InnerList.Add(value);
             return value;
         }
 
