@@ -197,9 +197,10 @@ namespace WorkflowFormsTests
             });
             string info = StringManager.GetSysString(message) + " " + StringManager.GetSysString("try_again");
             ActivityIndicator spinner = Screen.Views<ActivityIndicator>(page).Single();
-            await Screen.Until(() => Screen.Views<Label>(page).Any(label => label.Text == info) && !spinner.IsRunning);
+            Func<bool> told = () => Screen.Views<Label>(page).Any(label => label.Text == info) && !spinner.IsRunning;
+            await Screen.Until(told);
 
-            Assert.True(await Screen.Main(() => Screen.Views<Label>(page).Any(label => label.Text == info) && !spinner.IsRunning));
+            Assert.True(await Screen.Main(told));
         }
 
         [Theory]
