@@ -1,4 +1,4 @@
-// Stand-in for Android drawing the application's pages (part 001's head): the current page as numbered text, and typed commands that act on it.
+// Stand-in for Android drawing the application's pages (the head in ClientApp.Droid): the current page as numbered text, and typed commands that act on it.
 using System;
 using System.Collections.Generic;
 using System.Linq;

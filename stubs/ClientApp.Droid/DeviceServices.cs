@@ -1,4 +1,4 @@
-// Stand-in for the Android head's DependencyService services (part 001): version, orientation, toasts, the photo album and file types, done with the console and the file system.
+// Stand-in for the Android head's DependencyService services: version, orientation, toasts, the photo album and file types, done with the console and the file system.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for the Android head (part 001, ClientApp.Droid): a console program that starts WorkflowFormsApp as the head would and lets a person use its pages from the keyboard.
+// Stand-in for the Android head (ClientApp.Droid): a console program that starts WorkflowFormsApp as the head would and lets a person use its pages from the keyboard.
 using System;
 using System.Collections.Concurrent;
 using System.Threading;

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Runtime.ResourceIdManager, called by part 001's Resource designer files.
+// Stand-in for Mono.Android's Android.Runtime.ResourceIdManager, called by the head's Resource designer files (ClientApp.Droid/Resources).
 namespace Android.Runtime
 {
     public static class ResourceIdManager
