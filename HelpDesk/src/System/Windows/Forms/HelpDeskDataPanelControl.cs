@@ -12,11 +12,11 @@ namespace System.Windows.Forms
         private CollectionView collectionView;
 
         private String emptyText = "Нет задач на выбранную дату";
-        private String clickeditemId;
+        private String clickedItemId;
         private Color itemBackColor = Color.White;
         private Color itemBorderColor = Color.White;
         private Color itemTimeColor = Color.FromHex("#5E9AE8");
-        private Boolean chatStile;
+        private Boolean chatStyle;
 
         public event EventHandler ClickedItemIdChanged;
         public event EventHandler Refreshed;
@@ -73,22 +73,22 @@ namespace System.Windows.Forms
             // 4 title, 5 description, 6 author title, 7 status title. Only index 0 is
             // length-checked, so a non-empty row with fewer than eight cells throws
             // IndexOutOfRangeException.
-            foreach (var physicalItem in items)
+            foreach (var row in items)
             {
                 // Rows that are empty or have a null id are skipped, so the tap handler always has
                 // an id to report for every card shown.
-                if (physicalItem.Length > 0 && physicalItem[0] != null)
+                if (row.Length > 0 && row[0] != null)
                 {
                     dataItems.Add(new HelpDesk.HelpDeskDataPanel.DataItem
                     {
-                        Id = Convert.ToString(physicalItem[0]),
-                        VisibleDate = Convert.ToDateTime(physicalItem[1]),
-                        IsUnread = Convert.ToBoolean(physicalItem[2]),
-                        IsFinished = Convert.ToBoolean(physicalItem[3]),
-                        Title = Convert.ToString(physicalItem[4]),
-                        Description = Convert.ToString(physicalItem[5]),
-                        AuthorTitle = Convert.ToString(physicalItem[6]),
-                        StatusTitle = Convert.ToString(physicalItem[7]),
+                        Id = Convert.ToString(row[0]),
+                        VisibleDate = Convert.ToDateTime(row[1]),
+                        IsUnread = Convert.ToBoolean(row[2]),
+                        IsFinished = Convert.ToBoolean(row[3]),
+                        Title = Convert.ToString(row[4]),
+                        Description = Convert.ToString(row[5]),
+                        AuthorTitle = Convert.ToString(row[6]),
+                        StatusTitle = Convert.ToString(row[7]),
                     });
                 }
             }
@@ -100,7 +100,7 @@ namespace System.Windows.Forms
 
         private DataTemplate CreateItemTemplate()
         {
-            // The template reads the colour properties and ChatStile when each card is built, so
+            // The template reads the colour properties and ChatStyle when each card is built, so
             // every setter for them rebuilds the template; changing a backing field alone would
             // leave existing cards unchanged.
             return new DataTemplate(() =>
@@ -146,14 +146,14 @@ namespace System.Windows.Forms
                 };
                 titleLabel.SetBinding(Xamarin.Forms.Label.TextProperty, "Title");
 
-                var authorTtileLabel = new Xamarin.Forms.Label
+                var authorTitleLabel = new Xamarin.Forms.Label
                 {
                     FontSize = 13
                 };
-                authorTtileLabel.SetBinding(Xamarin.Forms.Label.TextProperty, "AuthorTitle");
+                authorTitleLabel.SetBinding(Xamarin.Forms.Label.TextProperty, "AuthorTitle");
                 // HasAuthorTitle must be a bindable member of DataItem; if it is absent the label
                 // keeps its default visibility and stays shown.
-                authorTtileLabel.SetBinding(Xamarin.Forms.Label.IsVisibleProperty, "HasAuthorTitle");
+                authorTitleLabel.SetBinding(Xamarin.Forms.Label.IsVisibleProperty, "HasAuthorTitle");
 
                 var descriptionLabel = new Xamarin.Forms.Label
                 {
@@ -164,7 +164,7 @@ namespace System.Windows.Forms
 
                 // Only the card layout caps the description at three lines; the chat layout shows
                 // the full text.
-                if (!ChatStile)
+                if (!ChatStyle)
                 {
                     descriptionLabel.MaxLines = 3;
                     descriptionLabel.LineBreakMode = LineBreakMode.TailTruncation;
@@ -192,19 +192,19 @@ namespace System.Windows.Forms
                 // allows; it captures the labels built above, so each card gets its own set.
                 View getContentView()
                 {
-                    if (ChatStile)
+                    if (ChatStyle)
                     {
-                        var grid = new StackLayout
+                        var chatLayout = new StackLayout
                         {
                             Orientation = StackOrientation.Vertical
                         };
 
-                        grid.Children.Add(descriptionLabel);
-                        grid.Children.Add(new Grid()
+                        chatLayout.Children.Add(descriptionLabel);
+                        chatLayout.Children.Add(new Grid()
                         {
                             RowDefinitions = { new RowDefinition() { Height = new GridLength(1, GridUnitType.Auto) } },
                             ColumnDefinitions = { new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) }, new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) } },
-                            Children = { { timeLabel, 1, 0 }, { authorTtileLabel, 0, 0 }, { idLabel, 0, 0 } },
+                            Children = { { timeLabel, 1, 0 }, { authorTitleLabel, 0, 0 }, { idLabel, 0, 0 } },
                         });
 
                         var tapGestureRecognizerChat = new TapGestureRecognizer();
@@ -215,9 +215,9 @@ namespace System.Windows.Forms
                             ClickedItemId = idLabel.Text;
                         });
 
-                        grid.GestureRecognizers.Add(tapGestureRecognizerChat);
+                        chatLayout.GestureRecognizers.Add(tapGestureRecognizerChat);
 
-                        return grid;
+                        return chatLayout;
                     }
                     else
                     {
@@ -243,7 +243,7 @@ namespace System.Windows.Forms
                         grid.Children.Add(timeLabel, 0, 0);
                         grid.Children.Add(statusStackLayout, 1, 0);
                         grid.Children.Add(titleLabel, 0, 1);
-                        grid.Children.Add(authorTtileLabel, 0, 2);
+                        grid.Children.Add(authorTitleLabel, 0, 2);
                         grid.Children.Add(descriptionLabel, 0, 3);
 
                         var tapGestureRecognizer = new TapGestureRecognizer();
@@ -282,10 +282,10 @@ namespace System.Windows.Forms
 
         public String ClickedItemId
         {
-            get => clickeditemId;
+            get => clickedItemId;
             set
             {
-                clickeditemId = value;
+                clickedItemId = value;
                 // The event fires on every assignment, with no check for an unchanged value.
                 ClickedItemIdChanged?.Invoke(this, new EventArgs());
             }
@@ -323,12 +323,12 @@ namespace System.Windows.Forms
             }
         }
         
-        public Boolean ChatStile
+        public Boolean ChatStyle
         {
-            get => chatStile;
+            get => chatStyle;
             set
             {
-                chatStile = value;
+                chatStyle = value;
                 collectionView.ItemTemplate = CreateItemTemplate();
             }
         }

@@ -26,7 +26,7 @@ namespace WorkflowForms.Controls
 		private const string ITEM_BACK_COLOR = "ItemBackColor";
 		private const string ITEM_BORDER_COLOR = "ItemBorderColor";
 		private const string ITEM_TIME_COLOR = "ItemTimeColor";
-		private const string CHAT_STILE = "ChatStile";
+		private const string CHAT_STYLE = "ChatStile";
 		private const string EMPTY_TEXT = "EmptyText";
 		private const string REFRESH_COMMANDS = "RefreshCommands";
 
@@ -38,7 +38,7 @@ namespace WorkflowForms.Controls
 		protected IDataBinding itemBackColorDataBinding;
 		protected IDataBinding itemBorderColorDataBinding;
 		protected IDataBinding itemTimeColorDataBinding;
-		protected IDataBinding chatStileDataBinding;
+		protected IDataBinding chatStyleDataBinding;
 		protected IDataBinding emptyTextDataBinding;
 		private CommandSequence commandSequence;
 		private System.Windows.Forms.HelpDeskDataPanelControl dataPanel;
@@ -70,18 +70,18 @@ namespace WorkflowForms.Controls
 			//
 			// ChatStile
 
-			if (node[CHAT_STILE] != null)
+			if (node[CHAT_STYLE] != null)
 			{
 				try
 				{
 					// ChatStile is read once and gets no Change handler, so later changes to its
 					// binding do not reach the panel.
-					this.chatStileDataBinding = DataBindings.DataBinding.Create(this, node[CHAT_STILE], form);
-					this.dataPanel.ChatStile = this.chatStileDataBinding.GetBoolValue();
+					this.chatStyleDataBinding = DataBindings.DataBinding.Create(this, node[CHAT_STYLE], form);
+					this.dataPanel.ChatStyle = this.chatStyleDataBinding.GetBoolValue();
 				}
 				catch (Exception exc)
 				{
-					throw new InvalidXmlException(string.Format(StringManager.GetLogString("field_init_error"), CHAT_STILE, this.name, ((object)this).GetType().Name) + Environment.NewLine + Logger.IndentXml(node[CHAT_STILE].OuterXml), exc);
+					throw new InvalidXmlException(string.Format(StringManager.GetLogString("field_init_error"), CHAT_STYLE, this.name, this.GetType().Name) + Environment.NewLine + Logger.IndentXml(node[CHAT_STYLE].OuterXml), exc);
 				}
 			}
 			//
@@ -99,7 +99,7 @@ namespace WorkflowForms.Controls
 				}
 				catch (Exception exc)
 				{
-					throw new InvalidXmlException(string.Format(StringManager.GetLogString("field_init_error"), ITEM_BACK_COLOR, this.name, ((object)this).GetType().Name) + Environment.NewLine + Logger.IndentXml(node[ITEM_BACK_COLOR].OuterXml), exc);
+					throw new InvalidXmlException(string.Format(StringManager.GetLogString("field_init_error"), ITEM_BACK_COLOR, this.name, this.GetType().Name) + Environment.NewLine + Logger.IndentXml(node[ITEM_BACK_COLOR].OuterXml), exc);
 				}
 			}
 			//
@@ -115,7 +115,7 @@ namespace WorkflowForms.Controls
 				}
 				catch (Exception exc)
 				{
-					throw new InvalidXmlException(string.Format(StringManager.GetLogString("field_init_error"), ITEM_BORDER_COLOR, this.name, ((object)this).GetType().Name) + Environment.NewLine + Logger.IndentXml(node[ITEM_BORDER_COLOR].OuterXml), exc);
+					throw new InvalidXmlException(string.Format(StringManager.GetLogString("field_init_error"), ITEM_BORDER_COLOR, this.name, this.GetType().Name) + Environment.NewLine + Logger.IndentXml(node[ITEM_BORDER_COLOR].OuterXml), exc);
 				}
 			}
 			//
@@ -131,7 +131,7 @@ namespace WorkflowForms.Controls
 				}
 				catch (Exception exc)
 				{
-					throw new InvalidXmlException(string.Format(StringManager.GetLogString("field_init_error"), ITEM_TIME_COLOR, this.name, ((object)this).GetType().Name) + Environment.NewLine + Logger.IndentXml(node[ITEM_TIME_COLOR].OuterXml), exc);
+					throw new InvalidXmlException(string.Format(StringManager.GetLogString("field_init_error"), ITEM_TIME_COLOR, this.name, this.GetType().Name) + Environment.NewLine + Logger.IndentXml(node[ITEM_TIME_COLOR].OuterXml), exc);
 				}
 			}
 			//
@@ -149,7 +149,7 @@ namespace WorkflowForms.Controls
 				}
 				catch (Exception exc)
 				{
-					throw new InvalidXmlException(string.Format(StringManager.GetLogString("field_init_error"), EMPTY_TEXT, this.name, ((object)this).GetType().Name) + Environment.NewLine + Logger.IndentXml(node[EMPTY_TEXT].OuterXml), exc);
+					throw new InvalidXmlException(string.Format(StringManager.GetLogString("field_init_error"), EMPTY_TEXT, this.name, this.GetType().Name) + Environment.NewLine + Logger.IndentXml(node[EMPTY_TEXT].OuterXml), exc);
 				}
 			}
 			//
@@ -169,7 +169,7 @@ namespace WorkflowForms.Controls
 				{
 					// Every init failure is rethrown as InvalidXmlException carrying the offending
 					// XML fragment, so a bad node stops the whole form from loading.
-					throw new InvalidXmlException(string.Format(StringManager.GetLogString("field_init_error"), VALUE_LIST, this.name, ((object)this).GetType().Name) + Environment.NewLine + Logger.IndentXml(node[VALUE_LIST].OuterXml), e);
+					throw new InvalidXmlException(string.Format(StringManager.GetLogString("field_init_error"), VALUE_LIST, this.name, this.GetType().Name) + Environment.NewLine + Logger.IndentXml(node[VALUE_LIST].OuterXml), e);
 				}
 			}
 			//
@@ -222,7 +222,7 @@ namespace WorkflowForms.Controls
 				Logger.Write(new LogEntry
 				{
 					Message = string.Format(StringManager.GetLogString("object_field_set_error"),
-							 this.emptyTextDataBinding.GetStringValue(), EMPTY_TEXT, this.name, ((object)this).GetType().Name, exc.ToPrettyString()),
+							 this.emptyTextDataBinding.GetStringValue(), EMPTY_TEXT, this.name, this.GetType().Name, exc.ToPrettyString()),
 					Severity = EventLogEntryType.Error,
 					Form = this.Form
 				});
@@ -242,7 +242,7 @@ namespace WorkflowForms.Controls
 				Logger.Write(new LogEntry
 				{
 					Message = string.Format(StringManager.GetLogString("object_field_set_error"),
-							 this.itemTimeColorDataBinding.GetStringValue(), ITEM_TIME_COLOR, this.name, ((object)this).GetType().Name, exc.ToPrettyString()),
+							 this.itemTimeColorDataBinding.GetStringValue(), ITEM_TIME_COLOR, this.name, this.GetType().Name, exc.ToPrettyString()),
 					Severity = EventLogEntryType.Error,
 					Form = this.Form
 				});
@@ -262,7 +262,7 @@ namespace WorkflowForms.Controls
 				Logger.Write(new LogEntry
 				{
 					Message = string.Format(StringManager.GetLogString("object_field_set_error"),
-							 this.itemBorderColorDataBinding.GetStringValue(), ITEM_BORDER_COLOR, this.name, ((object)this).GetType().Name, exc.ToPrettyString()),
+							 this.itemBorderColorDataBinding.GetStringValue(), ITEM_BORDER_COLOR, this.name, this.GetType().Name, exc.ToPrettyString()),
 					Severity = EventLogEntryType.Error,
 					Form = this.Form
 				});
@@ -282,7 +282,7 @@ namespace WorkflowForms.Controls
 				Logger.Write(new LogEntry
 				{
 					Message = string.Format(StringManager.GetLogString("object_field_set_error"),
-							 this.itemBackColorDataBinding.GetStringValue(), ITEM_BACK_COLOR, this.name, ((object)this).GetType().Name, exc.ToPrettyString()),
+							 this.itemBackColorDataBinding.GetStringValue(), ITEM_BACK_COLOR, this.name, this.GetType().Name, exc.ToPrettyString()),
 					Severity = EventLogEntryType.Error,
 					Form = this.Form
 				});
@@ -311,7 +311,7 @@ namespace WorkflowForms.Controls
 				Logger.Write(new LogEntry
 				{
 					Message = string.Format(StringManager.GetLogString("object_field_set_error"),
-							 this.valueListDataBinding.GetStringValue(), VALUE_LIST, this.name, ((object)this).GetType().Name, exc.ToPrettyString()),
+							 this.valueListDataBinding.GetStringValue(), VALUE_LIST, this.name, this.GetType().Name, exc.ToPrettyString()),
 					Severity = EventLogEntryType.Error,
 					Form = this.Form
 				});
