@@ -18,7 +18,7 @@ namespace Common
         /// </summary>
         public static T GetAttributeValue<T>(XmlNode node, string path, string attribute, T defaultValue)
         {
-            var res = GetAttributeValueDefault(node, path, attribute, (string?)null);
+            var res = GetAttributeValueDefault(node, path, attribute, null);
             // A missing node or attribute returns the default, but an attribute that is present
             // and empty is still converted. The dynamic cast converts the boxed result at run
             // time, so an int result also fits int?.
@@ -46,15 +46,15 @@ namespace Common
         public static string IndentXml(string xml)
         {
             var stream = new MemoryStream();
-            var tmpWriter = new XmlTextWriter(stream, Encoding.Unicode);
+            var xmlWriter = new XmlTextWriter(stream, Encoding.Unicode);
             var xmlDocument = new XmlDocument();
 
             try
             {
                 xmlDocument.LoadXml(xml);
-                tmpWriter.Formatting = Formatting.Indented;
-                xmlDocument.WriteContentTo(tmpWriter);
-                tmpWriter.Flush();
+                xmlWriter.Formatting = Formatting.Indented;
+                xmlDocument.WriteContentTo(xmlWriter);
+                xmlWriter.Flush();
                 // Rewind after Flush, otherwise ReadToEnd starts at the end and returns nothing.
                 stream.Seek(0, SeekOrigin.Begin);
                 return new StreamReader(stream).ReadToEnd();
@@ -93,10 +93,10 @@ namespace Common
 
             if (path.Contains('/'))
             {
-                var tmpPath = path.Split('/');
-                path = tmpPath.Last();
-                for (int j = tmpPath.Length - 2; j >= 0; --j)
-                    path += inField + tmpPath[j];
+                var pathParts = path.Split('/');
+                path = pathParts.Last();
+                for (int j = pathParts.Length - 2; j >= 0; --j)
+                    path += inField + pathParts[j];
             }
 
             return path;
@@ -110,7 +110,7 @@ namespace Common
         /// </summary>
         private static T RequiredAttributeValue<T>(XmlNode node, string path, string attribute, string? additionalMessage)
         {
-            var res = GetAttributeValueDefault(node, path, attribute, (string?)null);
+            var res = GetAttributeValueDefault(node, path, attribute, null);
             if (res != null)
                 return (dynamic)ConvertToType<T>(node, path, attribute, res);
                 
@@ -123,9 +123,9 @@ namespace Common
 
         private static string? GetAttributeValueDefault(XmlNode node, string path, string attribute, string? defaultValue)
         {
-            var tmp = GetNode(node, path);
-            if (tmp?.Attributes[attribute] != null)
-                return tmp.Attributes[attribute].Value;
+            var foundNode = GetNode(node, path);
+            if (foundNode?.Attributes[attribute] != null)
+                return foundNode.Attributes[attribute].Value;
             return defaultValue;
         }
 

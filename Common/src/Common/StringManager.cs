@@ -52,12 +52,12 @@ namespace Common
             using (Stream ruStream = AssemblyKeeper.GetAssembly("Common").GetManifestResourceStream("Common.MultiLanguage.ru_strings.locale"))
             using (StreamReader ruStreamReader = new StreamReader(ruStream))
             {
-                string val;
-                while ((val = ruStreamReader.ReadLine()) != null)
+                string ruLine;
+                while ((ruLine = ruStreamReader.ReadLine()) != null)
                 {
                     // Each line must be key, tab, value. A line without a tab throws on kv[1], and
                     // a repeated key throws on Add.
-                    var kv = val.Split("\t");
+                    var kv = ruLine.Split("\t");
                     ruStrings.Add(kv[0], kv[1]);
                 }
 
@@ -65,10 +65,10 @@ namespace Common
                 using (Stream enStream = AssemblyKeeper.GetAssembly("Common").GetManifestResourceStream("Common.MultiLanguage.en_strings.locale"))
                 using (StreamReader enStreamReader = new StreamReader(enStream))
                 {
-                    string val1;
-                    while ((val1 = enStreamReader.ReadLine()) != null)
+                    string enLine;
+                    while ((enLine = enStreamReader.ReadLine()) != null)
                     {
-                        var kv = val1.Split("\t");
+                        var kv = enLine.Split("\t");
                         enStrings.Add(kv[0], kv[1]);
                     }
 

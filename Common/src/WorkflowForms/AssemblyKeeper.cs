@@ -33,15 +33,15 @@ namespace WorkflowForms
             return pictures[assemblyName + pictureName];
         }
 
-        public static void LoadPictures(string assemblyname)
+        public static void LoadPictures(string assemblyName)
         {
             // The assembly needs a type named Resources, else First throws. Only its static
             // ImageSource properties with non-null values are stored. A second call for the same
             // assembly throws on the duplicate key.
-            var type = GetAssembly(assemblyname).GetTypes().First(x => x.Name == RESOURCES);
+            var type = GetAssembly(assemblyName).GetTypes().First(x => x.Name == RESOURCES);
             foreach (var curProperty in type.GetTypeInfo().DeclaredProperties.Where(p => p.PropertyType == typeof(ImageSource)))
                 if (curProperty.GetValue(null) is ImageSource imgSrc)
-                    pictures.Add(assemblyname + curProperty.Name, imgSrc);
+                    pictures.Add(assemblyName + curProperty.Name, imgSrc);
         }
 
         /// <summary>

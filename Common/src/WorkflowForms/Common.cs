@@ -29,7 +29,7 @@ namespace WorkflowForms
         /// </summary>
         /// <param name="color">First color</param>
         /// <param name="backColor">Second color</param>
-        /// <param name="amount">Mount of second color in result color from 0..1</param>
+        /// <param name="amount">Amount of second color in result color from 0..1</param>
         /// <returns>Mixed color</returns>
         public static Color BlendColors(Color color, Color backColor, double amount)
         {
@@ -121,15 +121,15 @@ namespace WorkflowForms
         /// <param name="title">Заголовок диалога</param>
         /// <param name="filter">Фильтр отображения файлов (свойство для Windows forms)</param>
         /// <param name="multiSelect">True в случае если можно выбирать несколько файлов</param>
-        /// <param name="filterAndoid">Фильтр отображения файлов (свойство для Android Xamarin)</param>
+        /// <param name="filterAndroid">Фильтр отображения файлов (свойство для Android Xamarin)</param>
         /// <param name="filterIos">Фильтр отображения файлов (свойство для iOS Xamarin)</param>
         /// <returns>Список полных имен выбранных файлов</returns>
-        public static async Task<List<string>> GetFileNamesFromFileDialog(string title, string filter, bool multiSelect, string filterAndoid, string filterIos)
+        public static async Task<List<string>> GetFileNamesFromFileDialog(string title, string filter, bool multiSelect, string filterAndroid, string filterIos)
         {
             FileDialog fileDialog = new FileDialog
             {
                 Title = title,
-                FilterAndroid = filterAndoid,
+                FilterAndroid = filterAndroid,
                 FilterIos = filterIos,
                 Filter = filter,
                 Multiselect = multiSelect
@@ -161,7 +161,7 @@ namespace WorkflowForms
         }
 
         /// <summary>
-        /// Resemoves invalid path chars from patn including wildcards * and ? (for Windows)
+        /// Removes invalid path chars from path including wildcards * and ? (for Windows)
         /// </summary>
         /// <param name="fileName"></param>
         /// <returns></returns>
@@ -181,52 +181,52 @@ namespace WorkflowForms
         /// Weighted sum of the first nine digits with the weights 2,4,10,3,5,9,4,6,8. The caller
         /// passes a string that holds at least nine digits.
         /// </summary>
-        private static int GetINNSumm10(string iNN)
+        private static int GetINNSum10(string inn)
         {
-            return 2 * int.Parse(iNN.Substring(0, 1)) +
-                        4 * int.Parse(iNN.Substring(1, 1)) +
-                        10 * int.Parse(iNN.Substring(2, 1)) +
-                        3 * int.Parse(iNN.Substring(3, 1)) +
-                        5 * int.Parse(iNN.Substring(4, 1)) +
-                        9 * int.Parse(iNN.Substring(5, 1)) +
-                        4 * int.Parse(iNN.Substring(6, 1)) +
-                        6 * int.Parse(iNN.Substring(7, 1)) +
-                        8 * int.Parse(iNN.Substring(8, 1));
+            return 2 * int.Parse(inn.Substring(0, 1)) +
+                        4 * int.Parse(inn.Substring(1, 1)) +
+                        10 * int.Parse(inn.Substring(2, 1)) +
+                        3 * int.Parse(inn.Substring(3, 1)) +
+                        5 * int.Parse(inn.Substring(4, 1)) +
+                        9 * int.Parse(inn.Substring(5, 1)) +
+                        4 * int.Parse(inn.Substring(6, 1)) +
+                        6 * int.Parse(inn.Substring(7, 1)) +
+                        8 * int.Parse(inn.Substring(8, 1));
         }
 
         /// <summary>
         /// Проверяет корректность структуры ИНН
         /// </summary>
-        /// <param name="iNN"></param>
+        /// <param name="inn"></param>
         /// <returns></returns>
-        public static bool IsINN(string iNN)
+        public static bool IsINN(string inn)
         {
             try
             {
                 // long.Parse accepts a leading sign or surrounding white space, so the length
                 // check below still matters.
-                long.Parse(iNN);
+                long.Parse(inn);
             }
             catch
             {
                 return false;
             }
-            if (iNN.Length != 10 && iNN.Length != 12)
+            if (inn.Length != 10 && inn.Length != 12)
                 return false;
-            if (iNN.Length == 10)
+            if (inn.Length == 10)
             {
                 int num = 0;
                 try
                 {
                     // The check digit is the weighted sum modulo 11, then modulo 10, so a
                     // remainder of 10 becomes 0.
-                    num = GetINNSumm10(iNN) % 11 % 10;
+                    num = GetINNSum10(inn) % 11 % 10;
                 }
                 catch
                 {
                     return false;
                 }
-                if (int.Parse(iNN.Substring(9, 1)) == num)
+                if (int.Parse(inn.Substring(9, 1)) == num)
                     return true;
                 return false;
             }
@@ -239,14 +239,14 @@ namespace WorkflowForms
                     // For 12 digits the 11th digit uses weight 7 on the first digit and the
                     // 10-digit weights on digits 2..10. The 12th digit uses weights 3 and 7 on the
                     // first two digits and the same weights on digits 3..11.
-                    num1 = (7 * int.Parse(iNN.Substring(0, 1)) + GetINNSumm10(iNN.Substring(1, 10))) % 11 % 10;
-                    num2 = (3 * int.Parse(iNN.Substring(0, 1)) + 7 * int.Parse(iNN.Substring(1, 1)) + GetINNSumm10(iNN.Substring(2, 10))) % 11 % 10;
+                    num1 = (7 * int.Parse(inn.Substring(0, 1)) + GetINNSum10(inn.Substring(1, 10))) % 11 % 10;
+                    num2 = (3 * int.Parse(inn.Substring(0, 1)) + 7 * int.Parse(inn.Substring(1, 1)) + GetINNSum10(inn.Substring(2, 10))) % 11 % 10;
                 }
                 catch
                 {
                     return false;
                 }
-                if (int.Parse(iNN.Substring(10, 1)) == num1 && int.Parse(iNN.Substring(11, 1)) == num2)
+                if (int.Parse(inn.Substring(10, 1)) == num1 && int.Parse(inn.Substring(11, 1)) == num2)
                     return true;
                 return false;
             }
@@ -256,9 +256,9 @@ namespace WorkflowForms
         /// <summary>
         /// Проверяет корректность структуры КПП
         /// </summary>
-        /// <param name="kPP"></param>
+        /// <param name="kpp"></param>
         /// <returns></returns>
-        public static bool IsKPP(string kPP)
+        public static bool IsKPP(string kpp)
         {
             // The regex is created lazily on first call; two threads may both build it, which only
             // costs an extra instance.
@@ -266,28 +266,28 @@ namespace WorkflowForms
                 kppRegex = new Regex(@"\d{4}[\dA-Z][\dA-Z]\d{3}");
             // The pattern has no anchors, so any string that holds a nine-character match inside
             // it also passes.
-            return kppRegex.IsMatch(kPP);
+            return kppRegex.IsMatch(kpp);
         }
 
         /// <summary>
         /// Проверяет корректность структуры ОГРН
         /// </summary>
-        /// <param name="oGRN"></param>
+        /// <param name="ogrn"></param>
         /// <returns></returns>
-        public static bool IsOGRN(string oGRN)
+        public static bool IsOGRN(string ogrn)
         {
             long num = -1;
             try
             {
-                num = long.Parse(oGRN);
+                num = long.Parse(ogrn);
             }
             catch
             {
                 return false;
             }
-            if (oGRN.Length != 13 && oGRN.Length != 15)
+            if (ogrn.Length != 13 && ogrn.Length != 15)
                 return false;
-            if (oGRN.Length == 13)
+            if (ogrn.Length == 13)
             {
                 // The 13-digit form drops the last digit, takes the rest modulo 11, and a
                 // remainder of 10 counts as 0. The double arithmetic keeps exact results only
@@ -298,13 +298,13 @@ namespace WorkflowForms
                     num2 = 0;
                 else
                     num2 = num1;
-                if (int.Parse(oGRN.Substring(12, 1)) == num2)
+                if (int.Parse(ogrn.Substring(12, 1)) == num2)
                     return true;
                 return false;
             }
             // The 15-digit form uses modulo 13, then keeps the last digit of the remainder.
             int num3 = (int)Math.Floor((double)num / 10.0 % 13.0) % 10;
-            if (int.Parse(oGRN.Substring(14, 1)) == num3)
+            if (int.Parse(ogrn.Substring(14, 1)) == num3)
                 return true;
             return false;
         }
@@ -313,13 +313,13 @@ namespace WorkflowForms
         /// <summary>
         /// Проверяет корректность структуры СНИЛС
         /// </summary>
-        /// <param name="sNILS"></param>
+        /// <param name="snils"></param>
         /// <returns></returns>
-        public static bool IsSNILS(string sNILS)
+        public static bool IsSNILS(string snils)
         {
             if (snilsRegex == null)
                 snilsRegex = new Regex(@"^(\d{11}|\d{3}[- ]\d{3}[- ]\d{3}[- ]\d{2})$");
-            Match m = snilsRegex.Match(sNILS);
+            Match m = snilsRegex.Match(snils);
             if (!m.Success)
                 return false;
             byte[] digits = new byte[11];
@@ -327,10 +327,10 @@ namespace WorkflowForms
             int ulChecksum; // Контрольное число
             int ulCheckPassed; // Расчётное контрольное число
             int j = 0;
-            for (int i = 0; i < sNILS.Length; i++)
-                if (char.IsDigit(sNILS[i]))
+            for (int i = 0; i < snils.Length; i++)
+                if (char.IsDigit(snils[i]))
                 {
-                    byte x = (byte)(sNILS[i] - '0');
+                    byte x = (byte)(snils[i] - '0');
                     digits[j++] = x;
                     ulNumber = ulNumber * 10 + x;
                 }
@@ -395,13 +395,13 @@ namespace WorkflowForms
         #endregion
 
         #region BackgroundWorker methods
-        public static void CreateBackgroundWorker(ref System.ComponentModel.BackgroundWorker backgroundWorker, System.ComponentModel.DoWorkEventHandler BackgroundWorkerDoWork, System.ComponentModel.RunWorkerCompletedEventHandler BackgroundWorkerCompleted)
+        public static void CreateBackgroundWorker(ref System.ComponentModel.BackgroundWorker backgroundWorker, System.ComponentModel.DoWorkEventHandler backgroundWorkerDoWork, System.ComponentModel.RunWorkerCompletedEventHandler backgroundWorkerCompleted)
         {
             // The new worker is written back through ref, so the caller's field holds it.
             backgroundWorker = new System.ComponentModel.BackgroundWorker();
             backgroundWorker.WorkerSupportsCancellation = true;
-            backgroundWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(BackgroundWorkerDoWork);
-            backgroundWorker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(BackgroundWorkerCompleted);
+            backgroundWorker.DoWork += backgroundWorkerDoWork;
+            backgroundWorker.RunWorkerCompleted += backgroundWorkerCompleted;
         }
 
         public static void RemoveBackgroundWorker(ref System.ComponentModel.BackgroundWorker backgroundWorker)
