@@ -277,7 +277,7 @@ namespace Portation.Behaviors {
         /// The cursor goes to the first index where the old and new text differ, or to the end of
         /// newText if they never differ.
         /// </summary>
-        private int FindCurrsorPosition(string newText) {
+        private int FindCursorPosition(string newText) {
             var cursorPos = newText.Length;
             int i = 0;
             while (this.oldText?.Length > i && newText?.Length > i) {
@@ -290,7 +290,7 @@ namespace Portation.Behaviors {
             
             if (this.oldText?.Length > cursorPos &&  this.oldText?.Length < newText.Length && (this.View as ICustomInputView)?.CursorPosition >= cursorPos) {
                 // After typing into a '_' slot, the cursor skips over any literals that follow it.
-                if (this.oldText[cursorPos] == '_') {
+                if (this.oldText[cursorPos] == MaskedCharacter.MASK_PLACEHOLDER) {
                     ExecuteActionForUnMaskedSymbolsForward(++cursorPos, parameter => { cursorPos++; });
                 }
             }
@@ -317,12 +317,12 @@ namespace Portation.Behaviors {
 
         private int GetCursorPosition(string newText) {
             if (newText != this.oldText) {
-                this.cursorPosition = FindCurrsorPosition(newText);
+                this.cursorPosition = FindCursorPosition(newText);
             }
             else if (firstInvalidSymbolIndx != -1) {
                 cursorPosition = firstInvalidSymbolIndx;
             } else {
-                cursorPosition = FindCurrsorPosition(originalText);
+                cursorPosition = FindCursorPosition(originalText);
             }
             // The result is clamped to minPosition..newText.Length, so the cursor never lands
             // inside the leading literals.
