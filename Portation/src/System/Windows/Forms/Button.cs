@@ -14,7 +14,7 @@ namespace System.Windows.Forms
     public class Button : ButtonBase
     {
         private Portation.Customs.DeviceOrientation contentOrientation;
-        private ContentAlignment textAllign = ContentAlignment.MiddleCenter;
+        private ContentAlignment textAlign = ContentAlignment.MiddleCenter;
         private ImageLayout backgroundImageLayout = ImageLayout.Center;
 
         private Image buttonBackgroundImage;
@@ -109,7 +109,7 @@ namespace System.Windows.Forms
         /// Maps a nine-way content alignment to (vertical, horizontal) label text alignment; for
         /// example, BottomRight gives (End, End). Any value outside the nine gives (Center, Start).
         /// </summary>
-        private (TextAlignment verticalAlign, TextAlignment horizotalAlign) LabelAlignConvert(System.Drawing.ContentAlignment value)
+        private (TextAlignment verticalAlign, TextAlignment horizontalAlign) LabelAlignConvert(System.Drawing.ContentAlignment value)
         {
             switch (value)
             {
@@ -182,10 +182,10 @@ namespace System.Windows.Forms
         /// </summary>
         public override ContentAlignment TextAlign 
         { 
-            get => textAllign;
+            get => textAlign;
             set
             {
-                textAllign = value;
+                textAlign = value;
                 SetTextAlign(value);
             }
         }

@@ -19,7 +19,7 @@ namespace System.Windows.Forms
         protected const double IMAGE_SIZE_RATE = 0.7;
         protected Image Image { get; set; }
 
-        private ContentAlignment imageAllign = ContentAlignment.MiddleCenter;
+        private ContentAlignment imageAlign = ContentAlignment.MiddleCenter;
 
         protected ButtonBase()
         {
@@ -61,10 +61,10 @@ namespace System.Windows.Forms
         /// </summary>
         public virtual ContentAlignment ImageAlign 
         {
-            get => imageAllign;
+            get => imageAlign;
             set
             {
-                imageAllign = value;
+                imageAlign = value;
                 SetImageAlign(value);
             }
         }
@@ -153,7 +153,7 @@ namespace System.Windows.Forms
         /// Same nine-way mapping as the text alignment, expressed as layout options; values outside
         /// the nine give (Center, Start).
         /// </summary>
-        private (LayoutOptions vertical, LayoutOptions horizonal) ImageAlignConvert(System.Drawing.ContentAlignment value)
+        private (LayoutOptions vertical, LayoutOptions horizontal) ImageAlignConvert(System.Drawing.ContentAlignment value)
         {
             switch (value)
             {
