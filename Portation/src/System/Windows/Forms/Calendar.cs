@@ -210,16 +210,14 @@ namespace System.Windows.Forms
                     }
                 });
 
-                var arrowTapped = arrow;
-
-                var themeRows = new Xamarin.Forms.StackLayout()
+                var calendarMenuFooter = new Xamarin.Forms.StackLayout()
                 {
                     HorizontalOptions = Xamarin.Forms.LayoutOptions.Center,
                     Orientation = Xamarin.Forms.StackOrientation.Horizontal,
                     Children =
                     {
                         selectedDateLbl,
-                        arrowTapped
+                        arrow
                     },
                     GestureRecognizers =
                     {
@@ -230,7 +228,7 @@ namespace System.Windows.Forms
                     }
                 };
 
-                return themeRows;
+                return calendarMenuFooter;
             });
         }
 
