@@ -52,9 +52,9 @@ namespace System.Windows.Forms
         private void SetFileTypes()
         {
             var fileType = Portation.FileTypes.All;
-            DevicePlatform PrewPlatform;
-            var strFiltr = Array.Empty<string>();
-            List<string> MimeTypeList = new List<string>();
+            DevicePlatform platform;
+            var platformFilter = Array.Empty<string>();
+            List<string> mimeTypeList = new List<string>();
             if (!string.IsNullOrWhiteSpace(Filter))
             {
                 // Each part separated by '|' must exactly match a Portation.FileTypes name; an
@@ -67,19 +67,19 @@ namespace System.Windows.Forms
             // Any platform that is not Android is treated as iOS.
             if (Device.RuntimePlatform == Device.Android)
             {
-                PrewPlatform = DevicePlatform.Android;
+                platform = DevicePlatform.Android;
                 // Empty and blank entries are dropped, so "a||b" gives two entries.
-                strFiltr = (FilterAndroid ?? string.Empty).Split('|').Select(s => s).Where(s => !string.IsNullOrWhiteSpace(s)).ToArray();
+                platformFilter = (FilterAndroid ?? string.Empty).Split('|').Where(s => !string.IsNullOrWhiteSpace(s)).ToArray();
             }
             else
             {
-                PrewPlatform = DevicePlatform.iOS;
-                strFiltr = (FilterIos ?? string.Empty).Split('|').Select(s => s).Where(s => !string.IsNullOrWhiteSpace(s)).ToArray();
+                platform = DevicePlatform.iOS;
+                platformFilter = (FilterIos ?? string.Empty).Split('|').Where(s => !string.IsNullOrWhiteSpace(s)).ToArray();
             }
 
-            MimeTypeList.AddRange(GetFileTypes(fileType));
-            MimeTypeList.AddRange(strFiltr);
-            pickOptions.FileTypes = new FilePickerFileType(new Dictionary<DevicePlatform, IEnumerable<string>> { { PrewPlatform, MimeTypeList.ToArray() } });
+            mimeTypeList.AddRange(GetFileTypes(fileType));
+            mimeTypeList.AddRange(platformFilter);
+            pickOptions.FileTypes = new FilePickerFileType(new Dictionary<DevicePlatform, IEnumerable<string>> { { platform, mimeTypeList.ToArray() } });
         }
 
         private string[] GetFileTypes(Portation.FileTypes fileTypes)
