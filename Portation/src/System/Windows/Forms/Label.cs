@@ -32,26 +32,26 @@ namespace System.Windows.Forms
         /// ContentAlignment values are one bit each, with rows stepping by 16 and columns by 2.
         /// Example: vertical End (256) with horizontal Center (2) gives 512, which is BottomCenter.
         /// </summary>
-        private ContentAlignment ConvertTextAlignment(Xamarin.Forms.TextAlignment h_alignment, Xamarin.Forms.TextAlignment v_alignment)
+        private ContentAlignment ConvertTextAlignment(Xamarin.Forms.TextAlignment horizontalAlignment, Xamarin.Forms.TextAlignment verticalAlignment)
         {
             // The row factor comes from the vertical axis: Start 1, Center 16, End 256. Any other
             // value counts as the middle row.
-            var h = (int)v_alignment switch
+            var rowFactor = verticalAlignment switch
             {
-                (int)Xamarin.Forms.TextAlignment.Start => 1,
-                (int)Xamarin.Forms.TextAlignment.Center => 16,
-                (int)Xamarin.Forms.TextAlignment.End => 256,
+                Xamarin.Forms.TextAlignment.Start => 1,
+                Xamarin.Forms.TextAlignment.Center => 16,
+                Xamarin.Forms.TextAlignment.End => 256,
                 _ => 16,
             };
             // The column factor comes from the horizontal axis: Start 1, Center 2, End 4.
-            var w = (int)h_alignment switch
+            var columnFactor = horizontalAlignment switch
             {
-                (int)Xamarin.Forms.TextAlignment.Start => 1,
-                (int)Xamarin.Forms.TextAlignment.Center => 2,
-                (int)Xamarin.Forms.TextAlignment.End => 4,
+                Xamarin.Forms.TextAlignment.Start => 1,
+                Xamarin.Forms.TextAlignment.Center => 2,
+                Xamarin.Forms.TextAlignment.End => 4,
                 _ => 0,
             };
-            return (ContentAlignment)(h * w);
+            return (ContentAlignment)(rowFactor * columnFactor);
         }
         /// <summary>
         /// Sets both axes for each of the nine single alignments. Any other value, including
