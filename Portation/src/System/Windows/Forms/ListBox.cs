@@ -69,7 +69,7 @@ namespace System.Windows.Forms
 
         public virtual SelectionMode SelectionMode {
             get => listView.SelectionMode == ListViewSelectionMode.None ? SelectionMode.None : SelectionMode.Single;
-            set => listView.SelectionMode = (ListViewSelectionMode)SelectionModeConvert(value);
+            set => listView.SelectionMode = SelectionModeConvert(value);
         }
         /// <summary>
         /// The selected item is captured before sorting and reselected by value afterwards, because
@@ -99,7 +99,7 @@ namespace System.Windows.Forms
         /// Every mode other than None maps to Single, so multi-selection modes allow one item at a
         /// time.
         /// </summary>
-        private object SelectionModeConvert(SelectionMode value)
+        private ListViewSelectionMode SelectionModeConvert(SelectionMode value)
         {
             return value switch
             {
@@ -202,30 +202,30 @@ namespace System.Windows.Forms
             base.OnBindingContextChanged();
             // Only the initial ListBox context copies box-wide style. For a ListItem context, the
             // bindings supply font and colour.
-            if (BindingContext != null && BindingContext is ListBox)
+            if (BindingContext is ListBox listBox)
             {
-                View.TextColor = (BindingContext as ListBox).ForeColor;
-                View.Font = (BindingContext as ListBox).Font;
+                View.TextColor = listBox.ForeColor;
+                View.Font = listBox.Font;
             }
         }
         private static void OnFontPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var label = bindable as CustomCell;
+            var cell = bindable as CustomCell;
             // Values that are not a Font, such as null, are ignored and the previous font stays.
-            if (label != null && newValue is Portation.Font)
+            if (cell != null && newValue is Portation.Font font)
             {
-                if (label?.View != null)
-                    label.View.Font = newValue as Portation.Font;
+                if (cell?.View != null)
+                    cell.View.Font = font;
             }
         }
         private static void OnForeColorPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var label = bindable as CustomCell;
+            var cell = bindable as CustomCell;
             // Color.Default is skipped so that the colour copied from the ListBox stays.
-            if (label != null && (Xamarin.Forms.Color)newValue != Xamarin.Forms.Color.Default)
+            if (cell != null && (Xamarin.Forms.Color)newValue != Xamarin.Forms.Color.Default)
             {
-                if (label?.View != null)
-                    label.View.TextColor = (Xamarin.Forms.Color)newValue;
+                if (cell?.View != null)
+                    cell.View.TextColor = (Xamarin.Forms.Color)newValue;
             }
         }
     }
