@@ -81,7 +81,7 @@ namespace System.Windows.Forms
 
             // ToList copies the matches before removing, so the collection is not changed while
             // being enumerated.
-            foreach (var item in validation.Parent.Controls.InnerList.Cast<Control>().Where(view => view.Tag == control).ToList())
+            foreach (var item in validation.Parent.Controls.InnerList.Cast<Control>().Where(sibling => sibling.Tag == control).ToList())
             {
                 validation.Parent.Controls.Remove(item);
             }
