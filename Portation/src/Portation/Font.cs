@@ -49,7 +49,7 @@ namespace Portation
 		/// <summary>
 		/// Equality needs both the wrapped font and the decorations to match.
 		/// </summary>
-		public override bool Equals(object obj) => obj is Font && (((Font)obj).font.Equals(font) && ((Font)obj).TextDecorations == TextDecorations);
+		public override bool Equals(object obj) => obj is Font other && (other.font.Equals(font) && other.TextDecorations == TextDecorations);
 		/// <summary>
 		/// Hashing only the font still agrees with Equals, since equal objects share the font.
 		/// </summary>
