@@ -18,20 +18,20 @@ namespace System.Windows.Forms
         {
             // Keyed by text, so items with the same text collapse to the last one, and items with
             // null text are left out.
-            var list = new Dictionary<string, ToolStripItem>();
+            var itemsByText = new Dictionary<string, ToolStripItem>();
             foreach (ToolStripItem item in Items) {
                 if (item.Text != null) {
-                    list[item.Text] = item;
+                    itemsByText[item.Text] = item;
                 }
             }
 
             // With no titled items no sheet is shown.
-            if (list.Count > 0) {
-                var action = await form.Page.DisplayActionSheet(null, cancelText, null, list.Keys.ToArray());
+            if (itemsByText.Count > 0) {
+                var action = await form.Page.DisplayActionSheet(null, cancelText, null, itemsByText.Keys.ToArray());
                 // Cancel or dismissal gives the cancel text or null, which match no item, so no
                 // click fires.
-                if (action != null && list.ContainsKey(action)) {
-                    list[action].OnClick(new EventArgs());
+                if (action != null && itemsByText.ContainsKey(action)) {
+                    itemsByText[action].OnClick(new EventArgs());
                 }
             }
         }
