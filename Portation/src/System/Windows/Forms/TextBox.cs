@@ -102,7 +102,7 @@ namespace System.Windows.Forms
 				// Multiline and single line differ: the editor only gets the text colour, the
 				// entry also gets a matching placeholder colour.
 				if (Multiline)
-					(inputView as Portation.CustomEditor).TextColor = value;
+					inputView.TextColor = value;
 				else
 				{
 					inputView.TextColor = value;
