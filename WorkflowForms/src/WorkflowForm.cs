@@ -2152,11 +2152,11 @@ namespace WorkflowForms
         /// <param name="userName"></param>
         /// <param name="password"></param>
         /// <param name="longToken"></param>
-        public async Task LogonAsUser(string userName, string password, bool longToken, bool remeber)
+        public async Task LogonAsUser(string userName, string password, bool longToken, bool remember)
         {
             // The user's form data is loaded right after logon so per-table settings apply to
             // forms opened next; a time-zone failure is ignored so logon still succeeds.
-            await EngineConnection.LogonAsUser(userName, password, longToken, remeber);
+            await EngineConnection.LogonAsUser(userName, password, longToken, remember);
             await UserFormInfoData.Instance.LoadUserFormData();
 
             try
@@ -2323,7 +2323,7 @@ namespace WorkflowForms
                 BeforeShown(this, null);
         }
 
-        private async Task LoadModeZirrow(FormOnLoadQueue myQueue)
+        private async Task LoadModeZero(FormOnLoadQueue myQueue)
         {
             List<List<IGetDataConnection>> queue = myQueue.GetListQueue();
 
@@ -2362,13 +2362,13 @@ namespace WorkflowForms
         /// the whole smart queue at once. Any other value loads no data but still raises
         /// BeforeShown.
         /// </summary>
-        private async Task LoadWitLoadMode(EventArgs e, FormOnLoadQueue myQueue)
+        private async Task LoadWithLoadMode(EventArgs e, FormOnLoadQueue myQueue)
         {
             try
             {
                 if (this.LoadMode == 0)
                 {
-                    await LoadModeZirrow(myQueue);
+                    await LoadModeZero(myQueue);
                 }
                 else if (this.LoadMode == 1)
                 {
@@ -2418,7 +2418,7 @@ namespace WorkflowForms
             }
 
             FormOnLoadQueue myQueue = new FormOnLoadQueue(this.dataConnections);
-            await LoadWitLoadMode(e, myQueue);
+            await LoadWithLoadMode(e, myQueue);
             isLoaded = true;
             OnLoaded();
         }
@@ -2998,7 +2998,7 @@ namespace WorkflowForms
             private const string COMMAND_ELEMENT = "Command";
             private const string ENTITY_NAME_ATTRIBUTE = NAME_ELEMENT;
             private const string ENTITY_TYPE_ATTRIBUTE = TYPE_ELEMENT;
-            private const string ENTITY_ASEEMBLY_ATTRIBUTE = ASSEMBLY_ELEMENT;
+            private const string ENTITY_ASSEMBLY_ATTRIBUTE = ASSEMBLY_ELEMENT;
             private const string OBJECT_CHANGE_FORM_ATTRIBUTE = "ChangeForm";
             private const string COMMANDS_ASSEMBLY_PREFIX = nameof(WorkflowForms) + "." + nameof(Commands) + ".";
             private const string DATA_CONNECTIONS_ASSEMBLY_PREFIX = nameof(WorkflowForms) + "." + nameof(DataConnections) + ".";
