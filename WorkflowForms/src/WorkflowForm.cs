@@ -2323,27 +2323,27 @@ namespace WorkflowForms
                 BeforeShown(this, null);
         }
 
-        private async Task LoadModeZero(FormOnLoadQueue myQueue)
+        private async Task LoadModeZero(FormOnLoadQueue loadQueue)
         {
-            List<List<IGetDataConnection>> queue = myQueue.GetListQueue();
+            List<List<IGetDataConnection>> queue = loadQueue.GetListQueue();
 
             foreach (List<IGetDataConnection> groupQueue in queue)
                 foreach (IGetDataConnection it in groupQueue)
                     await it.PostInit();
         }
 
-        private async Task LoadModeOne(FormOnLoadQueue myQueue)
+        private async Task LoadModeOne(FormOnLoadQueue loadQueue)
         {
-            List<List<IGetDataConnection>> queue = myQueue.GetListQueue();
+            List<List<IGetDataConnection>> queue = loadQueue.GetListQueue();
 
             foreach (List<IGetDataConnection> groupQueue in queue)
             {
-                DataLoaderQueue grq = new DataLoaderQueue();
+                DataLoaderQueue loaderQueue = new DataLoaderQueue();
                 foreach (IGetDataConnection it in groupQueue)
                     if (it is PrimaryGetDataConnection)
-                        (it as PrimaryGetDataConnection).AddToQueue(grq);
+                        (it as PrimaryGetDataConnection).AddToQueue(loaderQueue);
 
-                await grq.Load();
+                await loaderQueue.Load();
                 foreach (IGetDataConnection it in groupQueue)
                     if (!(it is PrimaryGetDataConnection))
                         await it.PostInit();
@@ -2351,9 +2351,9 @@ namespace WorkflowForms
             }
         }
 
-        private async Task LoadModeTwo(FormOnLoadQueue myQueue)
+        private async Task LoadModeTwo(FormOnLoadQueue loadQueue)
         {
-            await Task.WhenAll(myQueue.GetSmartQueue(IsDebugMode).Select(x => x.PostInit()));
+            await Task.WhenAll(loadQueue.GetSmartQueue(IsDebugMode).Select(x => x.PostInit()));
         }
 
         /// <summary>
@@ -2362,22 +2362,22 @@ namespace WorkflowForms
         /// the whole smart queue at once. Any other value loads no data but still raises
         /// BeforeShown.
         /// </summary>
-        private async Task LoadWithLoadMode(EventArgs e, FormOnLoadQueue myQueue)
+        private async Task LoadWithLoadMode(EventArgs e, FormOnLoadQueue loadQueue)
         {
             try
             {
                 if (this.LoadMode == 0)
                 {
-                    await LoadModeZero(myQueue);
+                    await LoadModeZero(loadQueue);
                 }
                 else if (this.LoadMode == 1)
                 {
-                    await LoadModeOne(myQueue);
+                    await LoadModeOne(loadQueue);
                 }
                 else if (this.LoadMode == 2)
                 {
-                    await LoadModeTwo(myQueue);
-                    myQueue.ClearOut();
+                    await LoadModeTwo(loadQueue);
+                    loadQueue.ClearOut();
                 }
 
                 FormObjects.DebugTimeChecker.Start("com+OnBeforeShown");
@@ -2388,7 +2388,7 @@ namespace WorkflowForms
             {
                 // The smart queue is cleared on failure too, so a failed load in mode 2 leaves no
                 // queued entries behind.
-                if(this.LoadMode == 2) myQueue.ClearOut();
+                if(this.LoadMode == 2) loadQueue.ClearOut();
                 // isLoaded is set before closing so waiting-animation and status logic treat the
                 // failed form as finished.
                 isLoaded = true;
@@ -2417,8 +2417,8 @@ namespace WorkflowForms
             {
             }
 
-            FormOnLoadQueue myQueue = new FormOnLoadQueue(this.dataConnections);
-            await LoadWithLoadMode(e, myQueue);
+            FormOnLoadQueue loadQueue = new FormOnLoadQueue(this.dataConnections);
+            await LoadWithLoadMode(e, loadQueue);
             isLoaded = true;
             OnLoaded();
         }
@@ -2749,13 +2749,13 @@ namespace WorkflowForms
             {
                 return dependencies;
             }
-            HashSet<IDependable> congresion = new HashSet<IDependable>();
+            HashSet<IDependable> allDependencies = new HashSet<IDependable>();
             foreach (IDependable dep in dependencies)
             {
-                congresion.UnionWith(dep.Dependencies);
+                allDependencies.UnionWith(dep.Dependencies);
             }
-            congresion.UnionWith(dependencies);
-            return congresion;
+            allDependencies.UnionWith(dependencies);
+            return allDependencies;
         }
         public HashSet<IDependable> Dependencies
         {
@@ -3993,33 +3993,33 @@ namespace WorkflowForms
                     string type = XmlParser.GetAttributeValue<string>(form, node, string.Empty, TYPE_ELEMENT, null);
                     if (!form.contextMenus.ContainsKey(name))
                     {
-                        IContextMenu cM = null;
+                        IContextMenu contextMenu = null;
                         if (type != null)
                         {
                             if (type.Equals("LinkContextMenu", StringComparison.OrdinalIgnoreCase))
                             {
-                                cM = new LinkContextMenu(form, node);
+                                contextMenu = new LinkContextMenu(form, node);
                             }
                             else if (type.Equals("FileContextMenu", StringComparison.OrdinalIgnoreCase))
                             {
-                                cM = new FileContextMenu(form, node);
+                                contextMenu = new FileContextMenu(form, node);
                             }
                             else if (type.Equals(LIST_CONTEXT_MENU_ELEMENT, StringComparison.OrdinalIgnoreCase))
                             {
-                                cM = new ListContextMenu(form, node);
+                                contextMenu = new ListContextMenu(form, node);
                             }
                             else if (type.Equals(CONTEXT_MENU_ELEMENT, StringComparison.OrdinalIgnoreCase))
                             {
-                                cM = new ContextMenu(form, node);
+                                contextMenu = new ContextMenu(form, node);
                             }
                             else throw new InvalidXmlException(string.Format(StringManager.GetLogString("unknown_context_menu_type"), type, Logger.IndentXml(node.OuterXml)));
                         }
                         else
                         {
-                            cM = new ContextMenu(form, node);
+                            contextMenu = new ContextMenu(form, node);
                         }
-                        form.contextMenus.Add(name, cM);
-                        return new ContextMenuData(cM, name);
+                        form.contextMenus.Add(name, contextMenu);
+                        return new ContextMenuData(contextMenu, name);
                     }
                     else return null;
 
