@@ -1116,7 +1116,7 @@ namespace WorkflowForms
             object dataConnection = this.formInitializer.TryLoadInitializedDataConnection(name);
             // A name that belongs to a data connection of another kind is loaded and registered
             // anyway, but null is returned here.
-            return dataConnection != null && dataConnection is IGetDataConnection ? (IGetDataConnection)dataConnection : null;
+            return dataConnection as IGetDataConnection;
         }
 
         public IGetDataConnection GetDataConnection(string name)
@@ -1133,7 +1133,7 @@ namespace WorkflowForms
                 return setDataConnections[name];
 
             object dataConnection = this.formInitializer.TryLoadInitializedDataConnection(name);
-            return dataConnection != null && dataConnection is ISetDataConnection ? (ISetDataConnection)dataConnection : null;
+            return dataConnection as ISetDataConnection;
         }
 
         public IAccessPointDataConnection GetAccessPointDataConnection(string name)
@@ -1150,7 +1150,7 @@ namespace WorkflowForms
                 return accessPointDataConnections[name];
 
             object dataConnection = this.formInitializer.TryLoadInitializedDataConnection(name);
-            return dataConnection != null && dataConnection is IAccessPointDataConnection ? (IAccessPointDataConnection)dataConnection : null;
+            return dataConnection as IAccessPointDataConnection;
         }
 
         public ISetDataConnection GetSetDataConnection(string name)
@@ -1500,7 +1500,7 @@ namespace WorkflowForms
                     if (!areaBelowBottom || topBelowBottom > c.Top)
                     {
                         areaBelowBottom = true;
-                        topBelowBottom = (int)c.Top;
+                        topBelowBottom = c.Top;
                     }
                 }
             }
@@ -1508,7 +1508,7 @@ namespace WorkflowForms
             if (areaBelowBottom)
             {
                 if (areaIntersection) // объект внутри других объектов
-                    topOffset = (int)(topBelowBottom - topIntersection - CONTROL_MARGIN);
+                    topOffset = topBelowBottom - topIntersection - CONTROL_MARGIN;
                 else // пространство на уровне объекта пустое
                     topOffset = (int)(topBelowBottom - area.Y);
             }
@@ -3189,7 +3189,7 @@ namespace WorkflowForms
                     {
                         topObj = GetFormAttribute(node, TOP_ELEMENT);
                         if (topObj != null)
-                            form.Top = (int)ValueConverter.GetIntValue(topObj);
+                            form.Top = ValueConverter.GetIntValue(topObj);
                     }
                     catch (Exception ex)
                     {
