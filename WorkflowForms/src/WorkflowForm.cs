@@ -3536,8 +3536,7 @@ namespace WorkflowForms
 
                         // FromRgba takes these channel values as written, so the XML must use the
                         // range FromRgba expects for ints.
-                        var xamFormsColor = Xamarin.Forms.Color.FromRgba(red, green, blue, alpha);
-                        form.colors.Add(name, xamFormsColor);
+                        form.colors.Add(name, Xamarin.Forms.Color.FromRgba(red, green, blue, alpha));
                     }
                 }
             }
@@ -4454,7 +4453,6 @@ namespace WorkflowForms
             private void LoadFormProperties()
             {
                 form.SetStatus(StringManager.GetSysString("loading_form_properties"), string.Empty);
-                XmlNode node = document.SelectSingleNode(FORM_ELEMENT);
                 form.SetStatus(string.Empty, string.Empty);
             }
 
