@@ -1116,7 +1116,7 @@ namespace WorkflowForms
             object dataConnection = this.formInitializer.TryLoadInitializedDataConnection(name);
             // A name that belongs to a data connection of another kind is loaded and registered
             // anyway, but null is returned here.
-            return dataConnection != null && dataConnection is IGetDataConnection ? (IGetDataConnection)dataConnection : null;
+            return dataConnection as IGetDataConnection;
         }
 
         public IGetDataConnection GetDataConnection(string name)
@@ -1133,7 +1133,7 @@ namespace WorkflowForms
                 return setDataConnections[name];
 
             object dataConnection = this.formInitializer.TryLoadInitializedDataConnection(name);
-            return dataConnection != null && dataConnection is ISetDataConnection ? (ISetDataConnection)dataConnection : null;
+            return dataConnection as ISetDataConnection;
         }
 
         public IAccessPointDataConnection GetAccessPointDataConnection(string name)
@@ -1150,7 +1150,7 @@ namespace WorkflowForms
                 return accessPointDataConnections[name];
 
             object dataConnection = this.formInitializer.TryLoadInitializedDataConnection(name);
-            return dataConnection != null && dataConnection is IAccessPointDataConnection ? (IAccessPointDataConnection)dataConnection : null;
+            return dataConnection as IAccessPointDataConnection;
         }
 
         public ISetDataConnection GetSetDataConnection(string name)
@@ -1500,7 +1500,7 @@ namespace WorkflowForms
                     if (!areaBelowBottom || topBelowBottom > c.Top)
                     {
                         areaBelowBottom = true;
-                        topBelowBottom = (int)c.Top;
+                        topBelowBottom = c.Top;
                     }
                 }
             }
@@ -1508,7 +1508,7 @@ namespace WorkflowForms
             if (areaBelowBottom)
             {
                 if (areaIntersection) // объект внутри других объектов
-                    topOffset = (int)(topBelowBottom - topIntersection - CONTROL_MARGIN);
+                    topOffset = topBelowBottom - topIntersection - CONTROL_MARGIN;
                 else // пространство на уровне объекта пустое
                     topOffset = (int)(topBelowBottom - area.Y);
             }
@@ -2152,11 +2152,11 @@ namespace WorkflowForms
         /// <param name="userName"></param>
         /// <param name="password"></param>
         /// <param name="longToken"></param>
-        public async Task LogonAsUser(string userName, string password, bool longToken, bool remeber)
+        public async Task LogonAsUser(string userName, string password, bool longToken, bool remember)
         {
             // The user's form data is loaded right after logon so per-table settings apply to
             // forms opened next; a time-zone failure is ignored so logon still succeeds.
-            await EngineConnection.LogonAsUser(userName, password, longToken, remeber);
+            await EngineConnection.LogonAsUser(userName, password, longToken, remember);
             await UserFormInfoData.Instance.LoadUserFormData();
 
             try
@@ -2323,27 +2323,27 @@ namespace WorkflowForms
                 BeforeShown(this, null);
         }
 
-        private async Task LoadModeZirrow(FormOnLoadQueue myQueue)
+        private async Task LoadModeZero(FormOnLoadQueue loadQueue)
         {
-            List<List<IGetDataConnection>> queue = myQueue.GetListQueue();
+            List<List<IGetDataConnection>> queue = loadQueue.GetListQueue();
 
             foreach (List<IGetDataConnection> groupQueue in queue)
                 foreach (IGetDataConnection it in groupQueue)
                     await it.PostInit();
         }
 
-        private async Task LoadModeOne(FormOnLoadQueue myQueue)
+        private async Task LoadModeOne(FormOnLoadQueue loadQueue)
         {
-            List<List<IGetDataConnection>> queue = myQueue.GetListQueue();
+            List<List<IGetDataConnection>> queue = loadQueue.GetListQueue();
 
             foreach (List<IGetDataConnection> groupQueue in queue)
             {
-                DataLoaderQueue grq = new DataLoaderQueue();
+                DataLoaderQueue loaderQueue = new DataLoaderQueue();
                 foreach (IGetDataConnection it in groupQueue)
                     if (it is PrimaryGetDataConnection)
-                        (it as PrimaryGetDataConnection).AddToQueue(grq);
+                        (it as PrimaryGetDataConnection).AddToQueue(loaderQueue);
 
-                await grq.Load();
+                await loaderQueue.Load();
                 foreach (IGetDataConnection it in groupQueue)
                     if (!(it is PrimaryGetDataConnection))
                         await it.PostInit();
@@ -2351,9 +2351,9 @@ namespace WorkflowForms
             }
         }
 
-        private async Task LoadModeTwo(FormOnLoadQueue myQueue)
+        private async Task LoadModeTwo(FormOnLoadQueue loadQueue)
         {
-            await Task.WhenAll(myQueue.GetSmartQueue(IsDebugMode).Select(x => x.PostInit()));
+            await Task.WhenAll(loadQueue.GetSmartQueue(IsDebugMode).Select(x => x.PostInit()));
         }
 
         /// <summary>
@@ -2362,22 +2362,22 @@ namespace WorkflowForms
         /// the whole smart queue at once. Any other value loads no data but still raises
         /// BeforeShown.
         /// </summary>
-        private async Task LoadWitLoadMode(EventArgs e, FormOnLoadQueue myQueue)
+        private async Task LoadWithLoadMode(EventArgs e, FormOnLoadQueue loadQueue)
         {
             try
             {
                 if (this.LoadMode == 0)
                 {
-                    await LoadModeZirrow(myQueue);
+                    await LoadModeZero(loadQueue);
                 }
                 else if (this.LoadMode == 1)
                 {
-                    await LoadModeOne(myQueue);
+                    await LoadModeOne(loadQueue);
                 }
                 else if (this.LoadMode == 2)
                 {
-                    await LoadModeTwo(myQueue);
-                    myQueue.ClearOut();
+                    await LoadModeTwo(loadQueue);
+                    loadQueue.ClearOut();
                 }
 
                 FormObjects.DebugTimeChecker.Start("com+OnBeforeShown");
@@ -2388,7 +2388,7 @@ namespace WorkflowForms
             {
                 // The smart queue is cleared on failure too, so a failed load in mode 2 leaves no
                 // queued entries behind.
-                if(this.LoadMode == 2) myQueue.ClearOut();
+                if(this.LoadMode == 2) loadQueue.ClearOut();
                 // isLoaded is set before closing so waiting-animation and status logic treat the
                 // failed form as finished.
                 isLoaded = true;
@@ -2417,8 +2417,8 @@ namespace WorkflowForms
             {
             }
 
-            FormOnLoadQueue myQueue = new FormOnLoadQueue(this.dataConnections);
-            await LoadWitLoadMode(e, myQueue);
+            FormOnLoadQueue loadQueue = new FormOnLoadQueue(this.dataConnections);
+            await LoadWithLoadMode(e, loadQueue);
             isLoaded = true;
             OnLoaded();
         }
@@ -2749,13 +2749,13 @@ namespace WorkflowForms
             {
                 return dependencies;
             }
-            HashSet<IDependable> congresion = new HashSet<IDependable>();
+            HashSet<IDependable> allDependencies = new HashSet<IDependable>();
             foreach (IDependable dep in dependencies)
             {
-                congresion.UnionWith(dep.Dependencies);
+                allDependencies.UnionWith(dep.Dependencies);
             }
-            congresion.UnionWith(dependencies);
-            return congresion;
+            allDependencies.UnionWith(dependencies);
+            return allDependencies;
         }
         public HashSet<IDependable> Dependencies
         {
@@ -2998,7 +2998,7 @@ namespace WorkflowForms
             private const string COMMAND_ELEMENT = "Command";
             private const string ENTITY_NAME_ATTRIBUTE = NAME_ELEMENT;
             private const string ENTITY_TYPE_ATTRIBUTE = TYPE_ELEMENT;
-            private const string ENTITY_ASEEMBLY_ATTRIBUTE = ASSEMBLY_ELEMENT;
+            private const string ENTITY_ASSEMBLY_ATTRIBUTE = ASSEMBLY_ELEMENT;
             private const string OBJECT_CHANGE_FORM_ATTRIBUTE = "ChangeForm";
             private const string COMMANDS_ASSEMBLY_PREFIX = nameof(WorkflowForms) + "." + nameof(Commands) + ".";
             private const string DATA_CONNECTIONS_ASSEMBLY_PREFIX = nameof(WorkflowForms) + "." + nameof(DataConnections) + ".";
@@ -3189,7 +3189,7 @@ namespace WorkflowForms
                     {
                         topObj = GetFormAttribute(node, TOP_ELEMENT);
                         if (topObj != null)
-                            form.Top = (int)ValueConverter.GetIntValue(topObj);
+                            form.Top = ValueConverter.GetIntValue(topObj);
                     }
                     catch (Exception ex)
                     {
@@ -3536,8 +3536,7 @@ namespace WorkflowForms
 
                         // FromRgba takes these channel values as written, so the XML must use the
                         // range FromRgba expects for ints.
-                        var xamFormsColor = Xamarin.Forms.Color.FromRgba(red, green, blue, alpha);
-                        form.colors.Add(name, xamFormsColor);
+                        form.colors.Add(name, Xamarin.Forms.Color.FromRgba(red, green, blue, alpha));
                     }
                 }
             }
@@ -3993,33 +3992,33 @@ namespace WorkflowForms
                     string type = XmlParser.GetAttributeValue<string>(form, node, string.Empty, TYPE_ELEMENT, null);
                     if (!form.contextMenus.ContainsKey(name))
                     {
-                        IContextMenu cM = null;
+                        IContextMenu contextMenu = null;
                         if (type != null)
                         {
                             if (type.Equals("LinkContextMenu", StringComparison.OrdinalIgnoreCase))
                             {
-                                cM = new LinkContextMenu(form, node);
+                                contextMenu = new LinkContextMenu(form, node);
                             }
                             else if (type.Equals("FileContextMenu", StringComparison.OrdinalIgnoreCase))
                             {
-                                cM = new FileContextMenu(form, node);
+                                contextMenu = new FileContextMenu(form, node);
                             }
                             else if (type.Equals(LIST_CONTEXT_MENU_ELEMENT, StringComparison.OrdinalIgnoreCase))
                             {
-                                cM = new ListContextMenu(form, node);
+                                contextMenu = new ListContextMenu(form, node);
                             }
                             else if (type.Equals(CONTEXT_MENU_ELEMENT, StringComparison.OrdinalIgnoreCase))
                             {
-                                cM = new ContextMenu(form, node);
+                                contextMenu = new ContextMenu(form, node);
                             }
                             else throw new InvalidXmlException(string.Format(StringManager.GetLogString("unknown_context_menu_type"), type, Logger.IndentXml(node.OuterXml)));
                         }
                         else
                         {
-                            cM = new ContextMenu(form, node);
+                            contextMenu = new ContextMenu(form, node);
                         }
-                        form.contextMenus.Add(name, cM);
-                        return new ContextMenuData(cM, name);
+                        form.contextMenus.Add(name, contextMenu);
+                        return new ContextMenuData(contextMenu, name);
                     }
                     else return null;
 
@@ -4454,7 +4453,6 @@ namespace WorkflowForms
             private void LoadFormProperties()
             {
                 form.SetStatus(StringManager.GetSysString("loading_form_properties"), string.Empty);
-                XmlNode node = document.SelectSingleNode(FORM_ELEMENT);
                 form.SetStatus(string.Empty, string.Empty);
             }
 
