@@ -56,7 +56,7 @@ namespace WorkflowForms.Mobile
 
 		#region Static
 
-		private static Color textColorLighGray = Color.FromRgb(131, 131, 131);
+		private static Color textColorLightGray = Color.FromRgb(131, 131, 131);
 		private static Color colorPrimary = Color.FromRgb(50, 130, 230);
 		private static Font systemFont = Font.OfSize(FONT_FAMILY, 18);
 
@@ -112,7 +112,7 @@ namespace WorkflowForms.Mobile
 			infoLabel = new Label
 			{
 				Text = StringManager.GetSysString("before_start_using"),
-				TextColor = textColorLighGray,
+				TextColor = textColorLightGray,
 				Margin = new Thickness(0, 8, 0, 0)
 			};
 			infoLabel.SetValue(Label.FontProperty, systemFont.WithSize(13));
@@ -131,7 +131,7 @@ namespace WorkflowForms.Mobile
 
 			welcomeLabel = new Label {
 				Text = StringManager.GetSysString("welcome"),
-				TextColor = textColorLighGray,
+				TextColor = textColorLightGray,
 				HorizontalOptions = LayoutOptions.CenterAndExpand,
 				Margin = new Thickness(0, 24, 0, 0),
 				BindingContext = ipAddressEntry
@@ -248,7 +248,7 @@ namespace WorkflowForms.Mobile
 
 			IsBusy = true;
 
-			if (!string.IsNullOrWhiteSpace(this.ipAddressEntry.Text) && (CheckRegexPattern1() || CheckRegexPattern2()))
+			if (!string.IsNullOrWhiteSpace(this.ipAddressEntry.Text) && (CheckIpAddressPattern() || CheckHostNamePattern()))
 			{
 				await InfoLabelTextSet(StringManager.GetSysString("connecting"));
 
@@ -265,8 +265,7 @@ namespace WorkflowForms.Mobile
 					// nothing is saved and loading still goes ahead.
 					if (string.IsNullOrEmpty((Application.Current as WorkflowFormsApp).GetAppParameter("MobileAppName").ToString()) && string.IsNullOrEmpty(await GetServerStartFormPath()))
 					{
-						Dictionary<string, string> mobileAppsDictionaryLocal = await GetMobileApps();
-						this.mobileAppsDictionary = mobileAppsDictionaryLocal;
+						this.mobileAppsDictionary = await GetMobileApps();
 						// Count above 1 shows the picker. With 0 or 1 entries PickMobileApp runs
 						// with index 0, and it does nothing when the dictionary is empty.
 						if (this.mobileAppsDictionary.Count > 1)
@@ -369,15 +368,15 @@ namespace WorkflowForms.Mobile
 			});
 		}
 
-		private async Task ResetAfterError(string infoLabelTexttext)
+		private async Task ResetAfterError(string infoLabelText)
 		{
-			await InfoLabelTextSet(infoLabelTexttext);
+			await InfoLabelTextSet(infoLabelText);
 			await Device.InvokeOnMainThreadAsync(() => { return ipAddressEntry.IsVisible = true; });
 		}
 
-		private async Task ResetAfterError(string infoLabelTexttext, string message, string caption)
+		private async Task ResetAfterError(string infoLabelText, string message, string caption)
 		{
-			await ResetAfterError(infoLabelTexttext);
+			await ResetAfterError(infoLabelText);
 			await ShowMessageBox(message, caption);
 		}
 
@@ -386,7 +385,7 @@ namespace WorkflowForms.Mobile
 			await Device.InvokeOnMainThreadAsync(() => { return infoLabel.Text = text; });
 		}
 
-		private bool CheckRegexPattern1()
+		private bool CheckIpAddressPattern()
 		{
 			var check = new Regex(@"^(((ht|f)tp(s?))\://)?(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\.){3}([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])(:[0-9]*)?/?$");
 			return check.Match(this.ipAddressEntry.Text).Success;
@@ -396,7 +395,7 @@ namespace WorkflowForms.Mobile
 		/// Host names need a final label of 2 to 6 letters, so "localhost" and bare names with no
 		/// dot are rejected.
 		/// </summary>
-		private bool CheckRegexPattern2()
+		private bool CheckHostNamePattern()
 		{
 			var check = new Regex(@"^(((ht|f)tp(s?))\://)?([0-9a-zA-Z\-]+\.)+[a-zA-Z]{2,6}(\:[0-9]*)?/?$");
 			return check.Match(this.ipAddressEntry.Text).Success;
