@@ -67,16 +67,16 @@ namespace WorkflowForms
             List<String> newDirectories = new List<string>();
             // Collects every ancestor directory of the listed items, so these folders are never
             // deleted. For example, "a\b\c.txt" adds "a\b" and then "a".
-            var directoriesForAnalizis = items.Select(x => x.path).ToList();
+            var directoriesForAnalysis = items.Select(x => x.path).ToList();
 
-            while (directoriesForAnalizis.Count > 0)
+            while (directoriesForAnalysis.Count > 0)
             {
-                directoriesForAnalizis = directoriesForAnalizis
+                directoriesForAnalysis = directoriesForAnalysis
                     .Select(x => Path.GetDirectoryName(x))
                     .Distinct()
                     .Where(x => !string.IsNullOrEmpty(x))
                     .ToList();
-                newDirectories.AddRange(directoriesForAnalizis);
+                newDirectories.AddRange(directoriesForAnalysis);
             }
 
             // Local entries are made relative by cutting root out of the full path. They must then
@@ -84,7 +84,7 @@ namespace WorkflowForms
             var directories = Directory.GetDirectories(root, "*", SearchOption.AllDirectories)
                 .Select(x => x.Replace(root, "")).ToArray();
             var files = Directory.GetFiles(root, "*", SearchOption.AllDirectories)
-                .Select(x => x.Replace(root, "")).Union(directories).ToArray(); ;
+                .Select(x => x.Replace(root, "")).Union(directories).ToArray();
             var downloadPath = GetDownloadPath(root);
 
             for (var i = 0; i < items.Length; i++)
