@@ -73,8 +73,8 @@ namespace WorkflowForms
         {
             try
             {
-                var responce = await EngineConnection.Client.GetInformation("CurrentAboutVersion");
-                int version = Convert.ToInt32(responce.Result);
+                var response = await EngineConnection.Client.GetInformation("CurrentAboutVersion");
+                int version = Convert.ToInt32(response.Result);
 
                 // A server version of 0 is ignored. When the stored version is 0, the first
                 // reported version is adopted silently. Any other change shows the restart prompt,
