@@ -41,10 +41,10 @@ namespace WorkflowForms
 		{
 			try
 			{
-				var FormInfo = await EngineConnection.Client.GetTableUserFormInfo();
+				var formInfo = await EngineConnection.Client.GetTableUserFormInfo();
 				// A null reply keeps the current list but still clears the change marks.
-				if (FormInfo != null)
-					formInfoList = FormInfo.Forms;
+				if (formInfo != null)
+					formInfoList = formInfo.Forms;
 				changedFormInfoList.Clear();
 			}
 			catch (Exception ex)
@@ -64,52 +64,52 @@ namespace WorkflowForms
 
 		public void UpdateUserFormData(string formName, string tableName, List<UserColumnInfo> columnsInfo, string filterInfo, string sortInfo)
 		{
-			var FormInfo = formInfoList.FirstOrDefault(form => form.Name == formName);
-			if (FormInfo == null)
+			var formInfo = formInfoList.FirstOrDefault(form => form.Name == formName);
+			if (formInfo == null)
 			{
-				FormInfo = new UserFormInfo { Name = formName };
-				formInfoList.Add(FormInfo);
+				formInfo = new UserFormInfo { Name = formName };
+				formInfoList.Add(formInfo);
 			}
 			// The form is marked changed before the table step, so even a call with no table name
 			// leads to a save.
-			changedFormInfoList.Add(FormInfo);
+			changedFormInfoList.Add(formInfo);
 			if (tableName == null)
 				return;
 			// Existing table settings are overwritten whole, so null arguments clear columns,
 			// filter and sort.
-			if (FormInfo.TablesInfo != null)
+			if (formInfo.TablesInfo != null)
 			{
-				var TableInfo = FormInfo.TablesInfo.FirstOrDefault(table => table.Name == tableName);
-				if (TableInfo != null)
+				var tableInfo = formInfo.TablesInfo.FirstOrDefault(table => table.Name == tableName);
+				if (tableInfo != null)
 				{
-					TableInfo.ColumnsInfo = columnsInfo;
-					TableInfo.FilterInfo = filterInfo;
-					TableInfo.SortInfo = sortInfo;
+					tableInfo.ColumnsInfo = columnsInfo;
+					tableInfo.FilterInfo = filterInfo;
+					tableInfo.SortInfo = sortInfo;
 				}
 				else
 				{
 					// TablesInfo is copied to a list before adding.
-					var List = FormInfo.TablesInfo.ToList();
-					List.Add(new UserTableInfo { Name = tableName, ColumnsInfo = columnsInfo, FilterInfo = filterInfo, SortInfo = sortInfo });
-					FormInfo.TablesInfo = List;
+					var tablesInfo = formInfo.TablesInfo.ToList();
+					tablesInfo.Add(new UserTableInfo { Name = tableName, ColumnsInfo = columnsInfo, FilterInfo = filterInfo, SortInfo = sortInfo });
+					formInfo.TablesInfo = tablesInfo;
 				}
 			}
 			else
-				FormInfo.TablesInfo = new List<UserTableInfo> { new UserTableInfo { Name = tableName, ColumnsInfo = columnsInfo, FilterInfo = filterInfo, SortInfo = sortInfo } };
+				formInfo.TablesInfo = new List<UserTableInfo> { new UserTableInfo { Name = tableName, ColumnsInfo = columnsInfo, FilterInfo = filterInfo, SortInfo = sortInfo } };
 		}
 
 		public void SaveUserFormData(string formName)
 		{
 			try
 			{
-				var FormInfo = formInfoList.FirstOrDefault(form => form.Name == formName);
+				var formInfo = formInfoList.FirstOrDefault(form => form.Name == formName);
 				// Unchanged or unknown forms are skipped, so repeated saves send nothing.
-				if (FormInfo != null && changedFormInfoList.Contains(FormInfo))
+				if (formInfo != null && changedFormInfoList.Contains(formInfo))
 				{
-					EngineConnection.Run(service => service.SetTableUserFormInfo(FormInfo));
+					EngineConnection.Run(service => service.SetTableUserFormInfo(formInfo));
 					// The mark is dropped right after the send is queued, whether or not the
 					// server accepts it.
-					changedFormInfoList.Remove(FormInfo);
+					changedFormInfoList.Remove(formInfo);
 				}
 			}
 			catch (Exception ex)
