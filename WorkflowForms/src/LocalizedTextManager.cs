@@ -117,13 +117,13 @@ namespace WorkflowForms
                     {
                         // Contexts whose File attribute names another form are skipped. A context
                         // without File applies to every form.
-                        string isFile = reader.GetAttribute(CONTEXT_FILE_ATTRIBUTE);
-                        if (isFile != null && isFile != formName)
+                        string contextFile = reader.GetAttribute(CONTEXT_FILE_ATTRIBUTE);
+                        if (contextFile != null && contextFile != formName)
                             continue;
 
                         using (XmlReader subTree = reader.ReadSubtree())
                         {
-                            if (isFile != null)
+                            if (contextFile != null)
                             {
                                 // -- Context/File
                                 // Contains Text or FormTitle tags; the subtree's first read
