@@ -44,8 +44,7 @@ namespace WorkflowForms.Mobile
 
         public static void LoadResourcesFromAssembly()
         {
-            AssemblyResourceLoader assemblyResourceLoader = new AssemblyResourceLoader();
-            assemblyResourceLoader.LoadResources();
+            new AssemblyResourceLoader().LoadResources();
         }
 
         private void LoadResources()
@@ -88,7 +87,7 @@ namespace WorkflowForms.Mobile
         /// Any other character after "_" is kept and the underscore is dropped, so "a_Sb_Pc" gives
         /// "a b.c".
         /// </summary>
-        private string AssemblyResourceNameEarthReplace(string name)
+        private string UnescapeAssemblyResourceName(string name)
         {
             string result = string.Empty;
             bool replace = false;
@@ -112,7 +111,7 @@ namespace WorkflowForms.Mobile
                     replace = false;
                     continue;
                 }
-                else if (c == '_')
+                else if (c == RESOURCE_DIRECTORY_EARTH)
                 {
                     replace = true;
                     continue;
@@ -128,13 +127,13 @@ namespace WorkflowForms.Mobile
             // dot to keep the extension. "x.y.form.json" becomes "x/y/form.json". The root name is
             // used as a regex pattern here.
             string relativePath = Regex.Replace(resourcePath, '^' + rootName, string.Empty).Replace(RESOURCE_DIRECTORY_SEPARATOR, Path.DirectorySeparatorChar);
-            int lastDPIndex = relativePath.LastIndexOf(Path.DirectorySeparatorChar);
-            if (lastDPIndex > 0)
+            int lastSeparatorIndex = relativePath.LastIndexOf(Path.DirectorySeparatorChar);
+            if (lastSeparatorIndex > 0)
             {
                 relativePath =
-                    relativePath.Remove(lastDPIndex, 1).Insert(lastDPIndex, RESOURCE_DIRECTORY_SEPARATOR.ToString());
+                    relativePath.Remove(lastSeparatorIndex, 1).Insert(lastSeparatorIndex, RESOURCE_DIRECTORY_SEPARATOR.ToString());
             }
-            return AssemblyResourceNameEarthReplace(relativePath);
+            return UnescapeAssemblyResourceName(relativePath);
         }
 
         /// <summary>
@@ -165,8 +164,7 @@ namespace WorkflowForms.Mobile
 
         public static void LoadResourceConfigFileFromAssembly()
         {
-            AssemblyResourceLoader assemblyResourceLoader = new AssemblyResourceLoader();
-            assemblyResourceLoader.LoadResourceConfigFile();
+            new AssemblyResourceLoader().LoadResourceConfigFile();
         }
 
         /// <summary>
