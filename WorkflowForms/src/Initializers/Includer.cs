@@ -61,17 +61,17 @@ namespace WorkflowForms.Initializers {
 			var includedNodes = includedInitializer.Document.SelectNodes(includedFormPatternMain);
 			foreach (XmlNode includedNode in includedNodes) {
 				var formPathPattern = "/Form/" + includedNode.Name;
-				var existingContainers = Document.SelectSingleNode(formPathPattern);
+				var existingContainer = Document.SelectSingleNode(formPathPattern);
 				// A section absent here is copied whole; an existing one receives the included
 				// section's children appended after its own.
-				if (existingContainers == null) {
+				if (existingContainer == null) {
 					// Nodes from another document must be imported before they can be appended.
 					var node = Document.ImportNode(includedNode, deep: true);
 					Document.DocumentElement.AppendChild(node);
 				} else {
-					foreach (XmlNode existingNode in includedNode.ChildNodes) {
-						var importedNode = Document.ImportNode(existingNode, deep: true);
-						existingContainers.AppendChild(importedNode);
+					foreach (XmlNode includedChild in includedNode.ChildNodes) {
+						var importedNode = Document.ImportNode(includedChild, deep: true);
+						existingContainer.AppendChild(importedNode);
 					}
 				}
 			}
