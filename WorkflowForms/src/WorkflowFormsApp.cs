@@ -155,7 +155,7 @@ namespace WorkflowForms
         public async Task<string> GetMobileAppStartForm()
         {
             string reply = await EngineConnection.Client.GetMobileAppStartForm(AppParameters.MobileAppName);
-            return JsonConvert.DeserializeObject<ServerStartFrom>(reply)?.StartForm?.Path;
+            return JsonConvert.DeserializeObject<ServerStartForm>(reply)?.StartForm?.Path;
         }
 
         /// <summary>

@@ -75,8 +75,8 @@ namespace WorkflowForms.Mobile
                         mobileAppPicker,
                     }
             };
-            ToolbarItems.Add(new ToolbarItem(StringManager.GetSysString("save"), null, async () => { await Save(); }, 0, 0) { IconImageSource = Mobile.Resources.SaveIcon });
-            ToolbarItems.Add(new ToolbarItem(StringManager.GetSysString("explorer"), null, async () => { await FileExplorerPage.Show(); }, 0, 0) { IconImageSource = Mobile.Resources.FolderIcon });
+            ToolbarItems.Add(new ToolbarItem(StringManager.GetSysString("save"), null, async () => { await Save(); }, ToolbarItemOrder.Default, 0) { IconImageSource = Mobile.Resources.SaveIcon });
+            ToolbarItems.Add(new ToolbarItem(StringManager.GetSysString("explorer"), null, async () => { await FileExplorerPage.Show(); }, ToolbarItemOrder.Default, 0) { IconImageSource = Mobile.Resources.FolderIcon });
 
             this.Content = new ScrollView { Content = stack };
         }
@@ -109,7 +109,7 @@ namespace WorkflowForms.Mobile
     /// Reply shape for the server's start form. JSON "start_form" maps to StartForm; result_code
     /// binds by its own name.
     /// </summary>
-    class ServerStartFrom
+    class ServerStartForm
     {
         public int result_code { get; set; }
         [JsonProperty("start_form")]
