@@ -36,7 +36,7 @@ namespace WorkflowForms
         {
             TryStop();
             instance = new UpdateChecker(checkInterval, lastAboutVersion);
-            instance.StartAsync();
+            instance.StartTimer();
         }
 
         private static void TryStop()
@@ -53,7 +53,7 @@ namespace WorkflowForms
             this.aboutVersion = aboutVersion;
         }
 
-        private void StartAsync()
+        private void StartTimer()
         {
             // A due time of zero runs the first check immediately, then repeats every
             // checkInterval on a thread-pool thread.
