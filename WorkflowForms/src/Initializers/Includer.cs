@@ -17,7 +17,7 @@ namespace WorkflowForms.Initializers {
 		/// </summary>
 		internal XmlDocument Document { get; } = Includer.EmptyDocument;
 
-		const string PATH_ELEMENT = "Path";
+		const string PATH_ATTRIBUTE = "Path";
 
 		readonly IWorkflowForm form;
 		readonly string path;
@@ -46,7 +46,7 @@ namespace WorkflowForms.Initializers {
 
 				foreach (XmlElement element in Document.SelectNodes("Form/Includes/Include")) {
 					if (element.NodeType == XmlNodeType.Element) {
-						var includedPath = XmlParser.GetRequiredAttributeValue<string>(form, element, string.Empty, PATH_ELEMENT);
+						var includedPath = XmlParser.GetRequiredAttributeValue<string>(form, element, string.Empty, PATH_ATTRIBUTE);
 						Include(includedPath, included);
 					}
 				}
