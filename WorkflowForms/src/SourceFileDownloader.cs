@@ -107,7 +107,7 @@ namespace WorkflowForms
             if (lastException != null)
                 throw new Exception(StringManager.GetLogString("source_file_download_error") + lastException?.ToString() );
 
-            if (await RunUpdater($"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory ?? string.Empty, UPDATER_FOLDER)}"))
+            if (await RunUpdater(Path.Combine(AppDomain.CurrentDomain.BaseDirectory ?? string.Empty, UPDATER_FOLDER)))
                 Result = SourceFileDownloaderResult.ExitRequested;
             else
                 Result = SourceFileDownloaderResult.Finished;
