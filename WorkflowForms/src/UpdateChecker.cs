@@ -36,7 +36,7 @@ namespace WorkflowForms
         {
             TryStop();
             instance = new UpdateChecker(checkInterval, lastAboutVersion);
-            instance.StartAsync();
+            instance.StartTimer();
         }
 
         private static void TryStop()
@@ -53,7 +53,7 @@ namespace WorkflowForms
             this.aboutVersion = aboutVersion;
         }
 
-        private void StartAsync()
+        private void StartTimer()
         {
             // A due time of zero runs the first check immediately, then repeats every
             // checkInterval on a thread-pool thread.
@@ -73,8 +73,8 @@ namespace WorkflowForms
         {
             try
             {
-                var responce = await EngineConnection.Client.GetInformation("CurrentAboutVersion");
-                int version = Convert.ToInt32(responce.Result);
+                var response = await EngineConnection.Client.GetInformation("CurrentAboutVersion");
+                int version = Convert.ToInt32(response.Result);
 
                 // A server version of 0 is ignored. When the stored version is 0, the first
                 // reported version is adopted silently. Any other change shows the restart prompt,

@@ -17,7 +17,7 @@ namespace WorkflowForms.Initializers {
 		/// </summary>
 		internal XmlDocument Document { get; } = Includer.EmptyDocument;
 
-		const string PATH_ELEMENT = "Path";
+		const string PATH_ATTRIBUTE = "Path";
 
 		readonly IWorkflowForm form;
 		readonly string path;
@@ -46,7 +46,7 @@ namespace WorkflowForms.Initializers {
 
 				foreach (XmlElement element in Document.SelectNodes("Form/Includes/Include")) {
 					if (element.NodeType == XmlNodeType.Element) {
-						var includedPath = XmlParser.GetRequiredAttributeValue<string>(form, element, string.Empty, PATH_ELEMENT);
+						var includedPath = XmlParser.GetRequiredAttributeValue<string>(form, element, string.Empty, PATH_ATTRIBUTE);
 						Include(includedPath, included);
 					}
 				}
@@ -61,17 +61,17 @@ namespace WorkflowForms.Initializers {
 			var includedNodes = includedInitializer.Document.SelectNodes(includedFormPatternMain);
 			foreach (XmlNode includedNode in includedNodes) {
 				var formPathPattern = "/Form/" + includedNode.Name;
-				var existingContainers = Document.SelectSingleNode(formPathPattern);
+				var existingContainer = Document.SelectSingleNode(formPathPattern);
 				// A section absent here is copied whole; an existing one receives the included
 				// section's children appended after its own.
-				if (existingContainers == null) {
+				if (existingContainer == null) {
 					// Nodes from another document must be imported before they can be appended.
 					var node = Document.ImportNode(includedNode, deep: true);
 					Document.DocumentElement.AppendChild(node);
 				} else {
-					foreach (XmlNode existingNode in includedNode.ChildNodes) {
-						var importedNode = Document.ImportNode(existingNode, deep: true);
-						existingContainers.AppendChild(importedNode);
+					foreach (XmlNode includedChild in includedNode.ChildNodes) {
+						var importedNode = Document.ImportNode(includedChild, deep: true);
+						existingContainer.AppendChild(importedNode);
 					}
 				}
 			}
