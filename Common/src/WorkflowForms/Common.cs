@@ -215,38 +215,38 @@ namespace WorkflowForms
                 return false;
             if (inn.Length == 10)
             {
-                int num = 0;
+                int checkDigit = 0;
                 try
                 {
                     // The check digit is the weighted sum modulo 11, then modulo 10, so a
                     // remainder of 10 becomes 0.
-                    num = GetINNSum10(inn) % 11 % 10;
+                    checkDigit = GetINNSum10(inn) % 11 % 10;
                 }
                 catch
                 {
                     return false;
                 }
-                if (int.Parse(inn.Substring(9, 1)) == num)
+                if (int.Parse(inn.Substring(9, 1)) == checkDigit)
                     return true;
                 return false;
             }
             else
             {
-                int num1 = 0;
-                int num2 = 0;
+                int checkDigit11 = 0;
+                int checkDigit12 = 0;
                 try
                 {
                     // For 12 digits the 11th digit uses weight 7 on the first digit and the
                     // 10-digit weights on digits 2..10. The 12th digit uses weights 3 and 7 on the
                     // first two digits and the same weights on digits 3..11.
-                    num1 = (7 * int.Parse(inn.Substring(0, 1)) + GetINNSum10(inn.Substring(1, 10))) % 11 % 10;
-                    num2 = (3 * int.Parse(inn.Substring(0, 1)) + 7 * int.Parse(inn.Substring(1, 1)) + GetINNSum10(inn.Substring(2, 10))) % 11 % 10;
+                    checkDigit11 = (7 * int.Parse(inn.Substring(0, 1)) + GetINNSum10(inn.Substring(1, 10))) % 11 % 10;
+                    checkDigit12 = (3 * int.Parse(inn.Substring(0, 1)) + 7 * int.Parse(inn.Substring(1, 1)) + GetINNSum10(inn.Substring(2, 10))) % 11 % 10;
                 }
                 catch
                 {
                     return false;
                 }
-                if (int.Parse(inn.Substring(10, 1)) == num1 && int.Parse(inn.Substring(11, 1)) == num2)
+                if (int.Parse(inn.Substring(10, 1)) == checkDigit11 && int.Parse(inn.Substring(11, 1)) == checkDigit12)
                     return true;
                 return false;
             }
@@ -276,10 +276,10 @@ namespace WorkflowForms
         /// <returns></returns>
         public static bool IsOGRN(string ogrn)
         {
-            long num = -1;
+            long number = -1;
             try
             {
-                num = long.Parse(ogrn);
+                number = long.Parse(ogrn);
             }
             catch
             {
@@ -292,19 +292,19 @@ namespace WorkflowForms
                 // The 13-digit form drops the last digit, takes the rest modulo 11, and a
                 // remainder of 10 counts as 0. The double arithmetic keeps exact results only
                 // while the number fits in the 53-bit mantissa.
-                int num1 = (int)(Math.Floor((double)num / 10.0 % 11.0));
-                int num2 = -1;
-                if (num1 == 10)
-                    num2 = 0;
+                int remainder = (int)(Math.Floor((double)number / 10.0 % 11.0));
+                int checkDigit13 = -1;
+                if (remainder == 10)
+                    checkDigit13 = 0;
                 else
-                    num2 = num1;
-                if (int.Parse(ogrn.Substring(12, 1)) == num2)
+                    checkDigit13 = remainder;
+                if (int.Parse(ogrn.Substring(12, 1)) == checkDigit13)
                     return true;
                 return false;
             }
             // The 15-digit form uses modulo 13, then keeps the last digit of the remainder.
-            int num3 = (int)Math.Floor((double)num / 10.0 % 13.0) % 10;
-            if (int.Parse(ogrn.Substring(14, 1)) == num3)
+            int checkDigit15 = (int)Math.Floor((double)number / 10.0 % 13.0) % 10;
+            if (int.Parse(ogrn.Substring(14, 1)) == checkDigit15)
                 return true;
             return false;
         }
