@@ -21,8 +21,9 @@ namespace WorkflowForms
         {
             byte min = a < b ? a : b;
             byte max = a > b ? a : b;
+            byte step = Convert.ToByte((max - min) * amount);
 
-            return (byte)(a < b ? min + Convert.ToByte((max - min) * amount) : max - Convert.ToByte((max - min) * amount));
+            return (byte)(a < b ? a + step : a - step);
         }
         /// <summary>
         /// Mixes two colors
